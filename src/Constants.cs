@@ -1,0 +1,9 @@
+namespace PDFWriter
+{
+    /// <summary>
+    /// Constant class for PDFWriter
+    /// </summary>
+    internal class Constants
+    {
+    }
+}
