@@ -9,8 +9,7 @@ using iTextSharp.text.pdf;
 
 using NReco.PdfGenerator;
 
-using Logger;
-using Methods;
+using static PDFWriter.Methods;
 using System.ComponentModel;
 using System.Xml.XPath;
 using System.IO;
@@ -25,7 +24,7 @@ namespace PDFWriter
     {
         #region Private members
 
-        private Methods.Methods objMethods = null;
+        private Methods objMethods = null;
 
         Dictionary<string, Methods.PropertyDetails> m_dictPropertyDetails = null;
 
@@ -43,11 +42,11 @@ namespace PDFWriter
                 // Configure Log4net
                log4net.Config.XmlConfigurator.Configure();
 
-                objMethods = new Methods.Methods();
+                objMethods = new Methods();
                 // Events from Methods are forwarded through this class's own events, so
                 // subscribers attach here and not to the inner Methods instance.
-                objMethods.eDriveFullInfo += new Methods.Methods.ExportDriveFullInfo(objMethods_eDriveFullInfo);
-                objMethods.onExportFileNameChanged += new Methods.Methods.ExportFileNameChanged(objMethods_onExportFileNameChanged);
+                objMethods.eDriveFullInfo += new Methods.ExportDriveFullInfo(objMethods_eDriveFullInfo);
+                objMethods.onExportFileNameChanged += new Methods.ExportFileNameChanged(objMethods_onExportFileNameChanged);
 
                 m_dictPropertyDetails = new Dictionary<string, Methods.PropertyDetails>();
 
@@ -58,8 +57,8 @@ namespace PDFWriter
             }
             catch (Exception Ex)
             {
-                Methods.MessageClass.ObjLogger.Error("CalendarToPDFConverter->CalendarToPDFConverter :: ", Ex);
-                Methods.MessageClass.ObjLogger.Error(" StackTrace:: " + Ex.StackTrace);
+                MessageClass.ObjLogger.Error("CalendarToPDFConverter->CalendarToPDFConverter :: ", Ex);
+                MessageClass.ObjLogger.Error(" StackTrace:: " + Ex.StackTrace);
             }
         }
         #endregion
@@ -103,8 +102,8 @@ namespace PDFWriter
             }
             catch (Exception Ex)
             {
-                Methods.MessageClass.ObjLogger.Error("CalendarToPDFConverter->objMethods_eDriveFullInfo :: ", Ex);
-                Methods.MessageClass.ObjLogger.Error(" StackTrace:: " + Ex.StackTrace);
+                MessageClass.ObjLogger.Error("CalendarToPDFConverter->objMethods_eDriveFullInfo :: ", Ex);
+                MessageClass.ObjLogger.Error(" StackTrace:: " + Ex.StackTrace);
             }
         }
 
@@ -127,8 +126,8 @@ namespace PDFWriter
             }
             catch(Exception Ex)
             {
-                Methods.MessageClass.ObjLogger.Error("CalendarToPDFConverter->SaveCalendar :: ", Ex);
-                Methods.MessageClass.ObjLogger.Error(" StackTrace:: " + Ex.StackTrace);
+                MessageClass.ObjLogger.Error("CalendarToPDFConverter->SaveCalendar :: ", Ex);
+                MessageClass.ObjLogger.Error(" StackTrace:: " + Ex.StackTrace);
             }
             finally
             {
@@ -241,8 +240,8 @@ namespace PDFWriter
             }
             catch (Exception Ex)
             {
-                Methods.MessageClass.ObjLogger.Error("CalendarToPDFConverter->convertCalToPDF :: ", Ex);
-                Methods.MessageClass.ObjLogger.Error("Stack Strace :: " + Ex.StackTrace);
+                MessageClass.ObjLogger.Error("CalendarToPDFConverter->convertCalToPDF :: ", Ex);
+                MessageClass.ObjLogger.Error("Stack Strace :: " + Ex.StackTrace);
             }
             finally
             {
@@ -588,8 +587,8 @@ namespace PDFWriter
             }
             catch (Exception Ex)
             {
-                Methods.MessageClass.ObjLogger.Error("CalendarToPDFConverter->GetRecurrenceTypeString :: ", Ex);
-                Methods.MessageClass.ObjLogger.Error("StackTrace :: " + Ex.StackTrace);
+                MessageClass.ObjLogger.Error("CalendarToPDFConverter->GetRecurrenceTypeString :: ", Ex);
+                MessageClass.ObjLogger.Error("StackTrace :: " + Ex.StackTrace);
             }
             return null;
         }

@@ -106,7 +106,7 @@ namespace PDFWriter
                 ObjParams.DestinationFileNameWithoutExtension = objMethods.RemoveInvalidCharsFromFileName(ObjParams.DestinationFileNameWithoutExtension);
                 // The file name is cleaned before the full path is built, so the length check and
                 // the saved file both use the cleaned name.
-                ShortFilePath = objMethods.GetShortFilePathIfExceedsLongPath(ObjParams.ShortFolderPath, ObjParams.DestinationFolderPath.TrimEnd('\\') + "\\" + ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension);
+                ShortFilePath = objMethods.GetShortFilePathIfExceedsLongPath(ObjParams.ShortFolderPath, ObjParams.DestinationFolderPath.TrimEnd('\\') + "\\" + ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension, false);
                 
                 PDFManager.PDFMode ePDFMode = PDFManager.PDFMode.PDFWithHTML;
                 // The mode is fixed to PDFWithHTML just above, so only the first case runs; the
@@ -132,10 +132,10 @@ namespace PDFWriter
                             {
                                 if (!string.IsNullOrEmpty(ObjParams.ShortFolderPath))
                                 {
-                                    // isForceShortPath makes the helper return a short path even
+                                    // SaveFileDirectlyInShortFolderPath makes the helper return a short path even
                                     // where the first call left the path unchanged, so the second
                                     // CreatePDF call gets a different target.
-                                    ShortFilePath = objMethods.GetShortFilePathIfExceedsLongPath(ObjParams.ShortFolderPath, ObjParams.DestinationFolderPath.TrimEnd('\\') + "\\" + ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension, isForceShortPath: true);
+                                    ShortFilePath = objMethods.GetShortFilePathIfExceedsLongPath(ObjParams.ShortFolderPath, ObjParams.DestinationFolderPath.TrimEnd('\\') + "\\" + ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension, SaveFileDirectlyInShortFolderPath: true);
                                     IsSaved = IsSaved = CreatePDF((ContactItem)ObjParams.objGenericMsgItem, ShortFilePath, ObjParams.TempStorageFolderPath, out SavedFilePath);
                                 }
                             }

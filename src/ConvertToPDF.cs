@@ -547,14 +547,14 @@ namespace PDFWriter
                     PdfDictionary parms2;
                     PdfArray arr1;
                     int size = 0;
-                    PRStream stream2;
-                    catalog = pdfReader.Catalog.GetAsDict(PdfName.NAMES);
+                    PrStream stream2;
+                    catalog = pdfReader.Catalog.GetAsDict(PdfName.Names);
                     if (catalog != null)
                     {
-                        parms2 = catalog.GetAsDict(PdfName.EMBEDDEDFILES);
+                        parms2 = catalog.GetAsDict(PdfName.Embeddedfiles);
                         if (parms2 != null)
                         {
-                            arr1 = parms2.GetAsArray(PdfName.NAMES);
+                            arr1 = parms2.GetAsArray(PdfName.Names);
                             if (arr1 != null)
                             {
                                 size = arr1.Size;
@@ -573,7 +573,7 @@ namespace PDFWriter
                                         {
                                             try
                                             {
-                                                stream2 = (PRStream)PdfReader.GetPdfObject(refs.GetAsIndirectObject(key));
+                                                stream2 = (PrStream)PdfReader.GetPdfObject(refs.GetAsIndirectObject(key));
 
                                                 if (stream2 != null)
                                                 {
@@ -589,7 +589,6 @@ namespace PDFWriter
                                                     writer.AddFileAttachment(name, PdfReader.GetStreamBytes(stream2), name, name);
 
 
-                                                    stream2.Clear();
                                                     stream2 = null;
                                                 }
                                             }
@@ -597,7 +596,6 @@ namespace PDFWriter
                                         }
                                         if (refs != null)
                                         {
-                                            refs.Clear();
                                             refs = null;
                                         }
                                     }
@@ -626,11 +624,11 @@ namespace PDFWriter
                                 case "A5": doc.SetPageSize(PageSize.A5); break;
                                 case "B4": doc.SetPageSize(PageSize.B4); break;
                                 case "B5": doc.SetPageSize(PageSize.B5); break;
-                                case "Letter": doc.SetPageSize(PageSize.LETTER); break;
-                                case "Tabloid": doc.SetPageSize(PageSize.TABLOID); break;
-                                case "Ledger": doc.SetPageSize(PageSize.LEDGER); break;
-                                case "Legal": doc.SetPageSize(PageSize.LEGAL); break;
-                                case "Executive": doc.SetPageSize(PageSize.EXECUTIVE); break;
+                                case "Letter": doc.SetPageSize(PageSize.Letter); break;
+                                case "Tabloid": doc.SetPageSize(PageSize.Tabloid); break;
+                                case "Ledger": doc.SetPageSize(PageSize.Ledger); break;
+                                case "Legal": doc.SetPageSize(PageSize.Legal); break;
+                                case "Executive": doc.SetPageSize(PageSize.Executive); break;
                                 default: doc.SetPageSize(PageSize.A4); break;
                             }
                             try
@@ -795,11 +793,11 @@ namespace PDFWriter
                         case "A5": document = new Document(PageSize.A5); break;
                         case "B4": document = new Document(PageSize.B4); break;
                         case "B5": document = new Document(PageSize.B5); break;
-                        case "Letter": document = new Document(PageSize.LETTER); break;
-                        case "Tabloid": document = new Document(PageSize.TABLOID); break;
-                        case "Ledger": document = new Document(PageSize.LEDGER); break;
-                        case "Legal": document = new Document(PageSize.LEGAL); break;
-                        case "Executive": document = new Document(PageSize.EXECUTIVE); break;
+                        case "Letter": document = new Document(PageSize.Letter); break;
+                        case "Tabloid": document = new Document(PageSize.Tabloid); break;
+                        case "Ledger": document = new Document(PageSize.Ledger); break;
+                        case "Legal": document = new Document(PageSize.Legal); break;
+                        case "Executive": document = new Document(PageSize.Executive); break;
                         default: document = new Document(PageSize.A4); break;
                     }
                 }
@@ -827,11 +825,11 @@ namespace PDFWriter
                             case "A5": document.SetPageSize(PageSize.A5); break;
                             case "B4": document.SetPageSize(PageSize.B4); break;
                             case "B5": document.SetPageSize(PageSize.B5); break;
-                            case "Letter": document.SetPageSize(PageSize.LETTER); break;
-                            case "Tabloid": document.SetPageSize(PageSize.TABLOID); break;
-                            case "Ledger": document.SetPageSize(PageSize.LEDGER); break;
-                            case "Legal": document.SetPageSize(PageSize.LEGAL); break;
-                            case "Executive": document.SetPageSize(PageSize.EXECUTIVE); break;
+                            case "Letter": document.SetPageSize(PageSize.Letter); break;
+                            case "Tabloid": document.SetPageSize(PageSize.Tabloid); break;
+                            case "Ledger": document.SetPageSize(PageSize.Ledger); break;
+                            case "Legal": document.SetPageSize(PageSize.Legal); break;
+                            case "Executive": document.SetPageSize(PageSize.Executive); break;
                             default: document.SetPageSize(PageSize.A4); break;
                         }
                         // The margins are parsed on every page. A value that cannot be parsed
@@ -897,9 +895,10 @@ namespace PDFWriter
                 foreach (var item in InFiles)
                 {
                     reader = new PdfReader(item);
-                    // AddDocument copies every page of the input in order. FreeReader then
+                    // Every page of the input is copied in order. FreeReader then
                     // releases that reader before the next file is opened.
-                    pdf.AddDocument(reader);
+                    for (int i = 1; i <= reader.NumberOfPages; i++)
+                        pdf.AddPage(pdf.GetImportedPage(reader, i));
                     pdf.FreeReader(reader);
                     reader.Close();
                     reader = null;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Management;
 
-using TORTEZA.conSettings;
-using MailExaminerCommon.Log;
 using TORTEZA.Writer;
 
 

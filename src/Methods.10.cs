@@ -9,18 +9,14 @@ using System.Management;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Aspose.Cells;
-using Aspose.Cells.Rendering;
 using Aspose.Pdf;
-using Aspose.Pdf.Plugins;
 using Aspose.Slides;
 using Aspose.Words;
-using Aspose.Words.Saving;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using TORTEZA.MessagingHelper;
 using NReco.PdfGenerator;
 using Document = Aspose.Pdf.Document;
-using Line = Aspose.Slides.Line;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using UseOfficeCL = SautinSoft.UseOffice;
@@ -497,7 +493,7 @@ namespace PDFWriter
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void embed_content_loading(string p_embed_file, string p_folder_path, string p_temp_path,
-                                          TORTEZA.MailExaminerCommon.AttachFilterOptions p_attach_filter,
+                                          TORTEZA.AttachFilterOptions p_attach_filter,
                                           ref ArrayList p_strAttachs, int is_Recursive = 0)
         {
             string methodName = "embed_content_loading";

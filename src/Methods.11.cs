@@ -224,7 +224,7 @@ namespace PDFWriter
                                                                         case ".xlsx":
                                                                             if (ret == 0)
                                                                             {
-                                                                                _PDFUsingAsposeExcel(name, f_strConvertedPdfName, false);
+                                                                                ConvertXlsxToPDF(name, f_strConvertedPdfName, p_objParams);
                                                                                 if (File.Exists(f_strConvertedPdfName))
                                                                                 {
                                                                                     //for custom paper orientation
@@ -244,7 +244,7 @@ namespace PDFWriter
                                                                         case ".doc":
                                                                             if (ret == 0)
                                                                             {
-                                                                                if (_PDFUsingAsposeWord(name, f_strConvertedPdfName))
+                                                                                if (ConvertDocToPDF(name, f_strConvertedPdfName, p_objParams))
                                                                                 {
                                                                                     //for custom paper orientation
                                                                                     setPDFPaperOrintation(p_objParams, ref f_strConvertedPdfName);
@@ -259,7 +259,7 @@ namespace PDFWriter
                                                                         case ".pptx":
                                                                             if (ret == 0)
                                                                             {
-                                                                                _PDFUsingAsposePPT(name, f_strConvertedPdfName);
+                                                                                ConvertpptxToPDF(name, f_strConvertedPdfName, p_objParams);
                                                                                 if (File.Exists(f_strConvertedPdfName))
                                                                                 {
                                                                                     //for custom paper orientation

@@ -1,7 +1,6 @@
 #region NameSpaces...
 
 using TORTEZA;
-using TORTEZA.MailExaminerCommon;
 using TORTEZA.MessagingHelper;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.Writer;

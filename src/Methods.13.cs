@@ -13,8 +13,6 @@ namespace PDFWriter
 {
     internal partial class Methods
     {
-        List<string> Attachments;
-
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Merge_Multiple_Pdf(string p_destinationPath, bool SaveAttachOnPin, string SourceFolderName)
         {
@@ -178,15 +176,15 @@ namespace PDFWriter
 
             string attachedFile = "";
             string newDumpFilePath = "";
-            iTextSharp.text.pdf.PRStream stream = null;
+            iTextSharp.text.pdf.PrStream stream = null;
             reader = new iTextSharp.text.pdf.PdfReader(p_strSourcepath);
             try
             {
                 catalog = reader.Catalog;
-                names = (PdfDictionary)PdfReader.GetPdfObject(catalog.Get(PdfName.NAMES));
+                names = (PdfDictionary)PdfReader.GetPdfObject(catalog.Get(PdfName.Names));
                 if (names != null)
                 {
-                    documentNames = (PdfDictionary)PdfReader.GetPdfObject(names.Get(PdfName.EMBEDDEDFILES));
+                    documentNames = (PdfDictionary)PdfReader.GetPdfObject(names.Get(PdfName.Embeddedfiles));
                     if (documentNames != null)
                     {
                         if (!Directory.Exists(p_AttachmentSavepath))
@@ -195,7 +193,7 @@ namespace PDFWriter
                         }
 
 
-                        PdfArray documentNamesList = documentNames.GetAsArray(PdfName.NAMES);
+                        PdfArray documentNamesList = documentNames.GetAsArray(PdfName.Names);
 
                         try
                         {
@@ -208,7 +206,7 @@ namespace PDFWriter
                                 {
                                     foreach (PdfName key in refs.Keys)
                                     {
-                                        stream = (PRStream)PdfReader.GetPdfObject(refs.GetAsIndirectObject(key));
+                                        stream = (PrStream)PdfReader.GetPdfObject(refs.GetAsIndirectObject(key));
                                         newDumpFilePath = "";
                                         attachedFile = "";
 

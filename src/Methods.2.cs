@@ -1,20 +1,14 @@
 using log4net;
 using MailBee.Mime;
-using MessagingHelper;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using HtmlMessageWriter;
 using HtmlWriter2;
 using Itenso.Rtf;
 using Itenso.Rtf.Support;
-using PresentationsWriter;
-using WordsWriter;
-using MailExaminerCommon;
 using System.Diagnostics;
-using UseOffice;
 using System.Threading;
 using System.IO.Compression;
 using System.Management;
@@ -26,16 +20,11 @@ using TORTEZA.SysMessagingItems;
 using iTextSharp.text;
 using System.Linq;
 using Aspose.Slides;
-using EMailBeeWriter;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 using NReco.PdfGenerator;
-using ThumbnailGenerator;
 
-using NotesConvertor;
-using WordsWriter.Aspose;
-using WriteHtml;
 using Aspose.Cells;
 using iTextSharp.text.pdf;
 using TORTEZA.Writer.SysWriterCommon;
@@ -249,7 +238,7 @@ namespace PDFWriter
                                     ExportFileInfo fileinfo = new ExportFileInfo();
                                     fileinfo.OriginalFileName = originalFilePath;
                                     fileinfo.ChangedFileName = newFilePath;
-                                    fileNameChangedHandler?.Invoke(fileinfo);
+                                    onExportFileNameChanged?.Invoke(fileinfo);
                                 }
                             }
                             else
@@ -257,7 +246,7 @@ namespace PDFWriter
                                 ExportFileInfo fileinfo = new ExportFileInfo();
                                 fileinfo.OriginalFileName = originalFilePath;
                                 fileinfo.ChangedFileName = newFilePath;
-                                fileNameChangedHandler?.Invoke(fileinfo);
+                                onExportFileNameChanged?.Invoke(fileinfo);
                             }
                         }
                     }
@@ -337,7 +326,7 @@ namespace PDFWriter
 
                     filePath = GetShortFilePath(ShortFolderPath, FileNameWithOutExtesion, Extension);
                     fileinfo.ChangedFileName = filePath;
-                    fileNameChangedHandler?.Invoke(fileinfo);
+                    onExportFileNameChanged?.Invoke(fileinfo);
                 }
             }
             catch (Exception objException)

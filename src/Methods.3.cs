@@ -1,10 +1,8 @@
-using TORTEZA.MailExaminerCommon;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.Writer;
 using TORTEZA.Writer.SysWriterCommon;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using MessagingHelper;
 using NReco.PdfGenerator;
 using System;
 using System.Collections.Generic;
@@ -130,7 +128,7 @@ namespace PDFWriter
                     pdfPageContents.SetFontAndSize(font, Convert.ToInt32(p_objParam.pdfPageDetails.PdfBatesNum.FontSize));
                     if (p_objParam.pdfPageDetails.PdfBatesNum.ColorSelected != null)
                     {
-                        pdfPageContents.SetRGBColorFill((int)p_objParam.pdfPageDetails.PdfBatesNum.ColorSelected.Value.R,
+                        pdfPageContents.SetRgbColorFill((int)p_objParam.pdfPageDetails.PdfBatesNum.ColorSelected.Value.R,
                                                            (int)p_objParam.pdfPageDetails.PdfBatesNum.ColorSelected.Value.G,
                                                            (int)p_objParam.pdfPageDetails.PdfBatesNum.ColorSelected.Value.B);
                     }

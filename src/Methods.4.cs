@@ -25,11 +25,9 @@ using TORTEZA.Writer;
 using MailBee.Mime;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MessagingHelper;
-using Aspose.Pdf.Text;
 using Attachment = TORTEZA.SysMessagingItems.Attachment;
 using EmailMessage = TORTEZA.SysMessagingItems.EmailMessage;
-using MimePart = MailBee.Mime.MimePart;
-using TextFragment = Aspose.Pdf.Text.TextFragment;
+using CreateParams = TORTEZA.Writer.CreateParams;
 using Path = System.IO.Path;
 namespace PDFWriter
 {

@@ -204,9 +204,6 @@ namespace PDFWriter
                 }
                 if (pdfPdfFileSpecification != null)
                 {
-                    // Clear is called only after the file has been added; the stamper already
-                    // holds the data it needs.
-                    pdfPdfFileSpecification.Clear();
                     pdfPdfFileSpecification = null;
                 }
             }

@@ -1,10 +1,8 @@
-using AsTrace;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using CET = TORTEZA.ExportUnsupportedTypes;
 using TORTEZA;
 using System.Diagnostics;
 using System.Text;
@@ -12,8 +10,6 @@ using TORTEZA.SysMessagingItems;
 using TORTEZA.MessagingHelper;
 using System.IO;
 using TORTEZA.Writer;
-using TORTEZA.Helper;
-using Aspose.Pdf.Devices;
 using System.Net.Mime;
 using System.Runtime.InteropServices.ComTypes;
 using System.Runtime.CompilerServices;
@@ -349,8 +345,8 @@ namespace PDFWriter
         {
             try
             {
-                if (driveFullInfoHandler != null)
-                    driveFullInfoHandler();
+                if (eDriveFullInfo != null)
+                    eDriveFullInfo();
                 m_objAutoReset.Set();
             }
             catch (Exception p_objException)

@@ -648,7 +648,7 @@ namespace PDFWriter
                     objPdfPTable.AddCell(objPdfPCell);
 
                     objPdfPCell1 = new PdfPCell();
-                    htmlarraylist = HTMLWorker.ParseToList(new StringReader(Convert.ToString(objPropertyValue)), new StyleSheet());
+                    htmlarraylist = HtmlWorker.ParseToList(new StringReader(Convert.ToString(objPropertyValue)), new StyleSheet());
 
                     for (int k = 0; k < htmlarraylist.Count; k++)
                     {
@@ -675,7 +675,7 @@ namespace PDFWriter
                     // The label cell is already in the table, so this fills in its value cell.
                     if (ex.Message.Contains("Could not find file") && PropertyName.ToString().ToLower().Equals("rtf body"))
                     {
-                        htmlarraylist = HTMLWorker.ParseToList(new StringReader(GetTextFromHTMLScript(objPropertyValue.ToString())), new StyleSheet());
+                        htmlarraylist = HtmlWorker.ParseToList(new StringReader(GetTextFromHTMLScript(objPropertyValue.ToString())), new StyleSheet());
 
                         for (int k = 0; k < htmlarraylist.Count; k++)
                         {

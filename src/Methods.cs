@@ -8,7 +8,6 @@ using log4net.Config;
 using System.IO;
 using TORTEZA.SysMessagingItems;
 using System.Text.RegularExpressions;
-using MessagingHelper;
 using TORTEZA.Writer;
 using System.Runtime.InteropServices;
 using MailBee.Mime;
@@ -21,11 +20,7 @@ namespace PDFWriter
 {
     internal partial class Methods
     {
-        public enum PDFWriteMode { None, WithOutPath, FileSystemPath };
-
-        public delegate void ExportFileNameChanged(filenamechangedargs m_filenamechangedargs);
         public event ExportFileNameChanged onExportFileNameChanged;
-        public delegate void ExportDriveFullInfo(DriveFullInfo m_driveinfo);
         public event ExportDriveFullInfo eDriveFullInfo;
 
         readonly object m_Lock = new object();
@@ -46,9 +41,9 @@ namespace PDFWriter
         public static bool PDFWRITEWITHASPOSE = false;
 
         List<string> ProcessAttachments = new List<string>();
-        public static PDFWriteMode pDFWriteMode = PDFWriteMode.None;
+        public static PDFWriteMode pDFWriteMode = PDFWriteMode.PDFWriteWithAspose;
 
-        internal static List<string> m_DeleteFilePaths;
+        internal static List<string> m_DeleteFilePaths = new List<string>();
         private object officeLocker_mail = new object();
         private static int cnt;
         private static int Counter;

@@ -8,7 +8,6 @@ using System.IO;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using log4net;
-using CommonFunctions;
 
 namespace PDFWriter
 {

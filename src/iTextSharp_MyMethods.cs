@@ -12,8 +12,8 @@ using System.Text.RegularExpressions;
 using IWriter = TORTEZA.Writer.IWriter;
 using System.Text;
 using System.Security.Cryptography;
-using MessagingHelper;
 using MailBee.Mime;
+using Attachment = MailBee.Mime.Attachment;
 using System.Diagnostics;
 using System.Management;
 using System.Runtime.CompilerServices;
@@ -408,7 +408,7 @@ namespace PDFWriter
                         switch (objWriterPara.pdfPageDetails.Paper_Size.ToLower())
                         {
                             case "letter":
-                                pSetup.PaperSize = Aspose.Cells.PaperSizeType.PaperLetterTransverse;
+                                pSetup.PaperSize = Aspose.Cells.PaperSizeType.PaperLetter;
                                 break;
                             case "a4":
                                 pSetup.PaperSize = Aspose.Cells.PaperSizeType.PaperA4;
@@ -462,6 +462,36 @@ namespace PDFWriter
             }
 
             return ret;
+        }
+
+        /// <summary>
+        /// Turns the pages of a converted PDF to the paper orientation of the settings; pdfPath then
+        /// names the turned copy.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void setPDFPaperOrintation(CreateParams p_objParams, ref string pdfPath)
+        {
+            try
+            {
+                bool landscape = p_objParams.pdfPageDetails.Paper_Orientation == "Landscape";
+                string turnedPath = Path.Combine(Path.GetDirectoryName(pdfPath), Guid.NewGuid() + MessageClass.FileExtension);
+                PdfReader reader = new PdfReader(pdfPath);
+                for (int i = 1; i <= reader.NumberOfPages; i++)
+                {
+                    iTextSharp.text.Rectangle size = reader.GetPageSizeWithRotation(i);
+                    if ((size.Width > size.Height) != landscape)
+                        reader.GetPageN(i).Put(PdfName.Rotate, new PdfNumber((reader.GetPageRotation(i) + 90) % 360));
+                }
+                using (FileStream fs = new FileStream(turnedPath, FileMode.Create))
+                    new PdfStamper(reader, fs).Close();
+                reader.Close();
+                File.Delete(pdfPath);
+                pdfPath = turnedPath;
+            }
+            catch (Exception ex)
+            {
+                MessageClass.ObjLogger.Error("Methods->setPDFPaperOrintation :: " + ex.Message);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -540,13 +570,6 @@ namespace PDFWriter
             if (fileName.Length == 0 || fileName == "." || fileName == "..")
                 fileName = "Attach";
             return fileName;
-        }
-
-        internal class PropertyDetails
-        {
-            public string Name = null;
-            public string DisplayName = null;
-            public bool ShowInPDF = true;
         }
 
         public delegate void ExportDriveFullInfo();
