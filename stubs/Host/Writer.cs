@@ -13,6 +13,7 @@ namespace TORTEZA.Writer
     public class CreateWriterParams
     {
         public Mode objMode { get; set; }
+        public string DestinationFolderPath { get; set; }
     }
 
     public interface IWriter

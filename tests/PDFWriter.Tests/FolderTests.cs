@@ -10,9 +10,8 @@ namespace PDFWriter.Tests
         [Fact]
         public void AddFolder_MirrorsTheSourcePathWithEachSegmentCleaned()
         {
-            string destination = Path.Combine(Path.GetTempPath(), "pdfwriter-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(destination);
-            var writer = new PDFManager(destination);
+            string destination = TestSupport.NewFolder();
+            var writer = new TestHost(destination).Writer;
 
             Assert.True(writer.AddFolder(new Folder { m_folderPath = "\\Inbox\\Sub/Folder\\" }));
 
