@@ -379,6 +379,7 @@ namespace PDFWriter
                     try
                     {
                         f_InfoObj = new ItemInfo();
+                        ItemCreated = false;
                         // An entry with no message item is logged. The finally block below still
                         // raises an event for it.
                         if (p_Params[itemCount].objGenericMsgItem != null)

@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using TORTEZA.SysMessagingItems;
+using TORTEZA.Writer.SysWriterCommon;
+using Xunit;
+
+namespace PDFWriter.Tests
+{
+    public class ItemExportTests
+    {
+        const string RtfBody = @"{\rtf1\ansi Body from {\b rich text} here.}";
+
+        public static IEnumerable<object[]> Items()
+        {
+            yield return new object[] { new AppointmentItem { Subject = "Team meeting", FolderPath = "Calendar-Team", HTMLBody = "<p>Body of the meeting.</p>",
+                RecurrenceObject = new Recurrence { DailyRecurrence = new Daily { Interval = 3 } } }, "Team meeting", "Calendar-Team", "Body of the meeting." };
+            yield return new object[] { new ContactItem { FirstName = "Dana", LastName = "Lee", Title = "Dr.", RTFBody = RtfBody }, "Dana", "Lee", "Body from rich text here." };
+            yield return new object[] { new TaskItem { Subject = "File the report", Ownership = "Team lead", RTFBody = RtfBody }, "File the report", "Team lead", "Body from rich text here." };
+            yield return new object[] { new JournalItem { Subject = "Phone call", IPMClass = "IPM.Activity", m_objCustomPropertiesHash = new System.Collections.Hashtable { { "Duration", "15 min" } } }, "Phone call", "IPM.Activity", "15 min" };
+            yield return new object[] { new NoteItem { Subject = "Buy milk", Color = "Yellow", HTMLBody = "<p>Two litres.</p>" }, "Buy milk", "Yellow", "Two litres." };
+        }
+
+        [Theory]
+        [MemberData(nameof(Items))]
+        public void AddItem_WritesEachItemTypeWithSubjectPropertiesAndBody(GenericMessageItem item, string subject, string propertyValue, string body)
+        {
+            string destination = TestSupport.NewFolder();
+            var host = new TestHost(destination);
+
+            Assert.True(host.Writer.AddItem(null, TestSupport.ItemParams(item, destination, "item")));
+
+            string text = TestSupport.PdfText(Assert.Single(host.Successes).SavedFilePath);
+            Assert.Contains(subject, text);
+            Assert.Contains(propertyValue, text);
+            Assert.Contains(body, text);
+        }
+
+        [Fact]
+        public void NRecoMode_RendersTheItemAndHonoursLandscape()
+        {
+            string destination = TestSupport.NewFolder();
+            var host = new TestHost(destination);
+            Methods.pDFWriteMode = Methods.PDFWriteMode.PDFWriteWithNReco;
+            try
+            {
+                var settings = new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Landscape" };
+                host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "Wide task", HTMLBody = "<p>Wide body.</p>" }, destination, "wide", settings));
+            }
+            finally
+            {
+                Methods.pDFWriteMode = Methods.PDFWriteMode.PDFWriteWithAspose;
+            }
+
+            string pdf = Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/');
+            Assert.Contains("Wide body.", TestSupport.PdfText(pdf));
+            string pageSize = TestSupport.Run("pdfinfo", "\"" + pdf + "\"").Split('\n').First(l => l.StartsWith("Page size:"));
+            Assert.Contains("842 x 595", pageSize);
+        }
+
+        [Fact]
+        public void AddFolderItems_ReportsOneEventPerEntry()
+        {
+            string destination = TestSupport.NewFolder();
+            var host = new TestHost(destination);
+            var entries = new[]
+            {
+                TestSupport.ItemParams(new TaskItem { Subject = "First" }, destination, "first"),
+                TestSupport.ItemParams(null, destination, "missing"),
+                TestSupport.ItemParams(new NoteItem { Subject = "Third" }, destination, "third"),
+            };
+
+            host.Writer.AddFolderItems(null, entries);
+
+            Assert.Equal(2, Directory.GetFiles(destination, "*.pdf").Length);
+            Assert.Equal(2, host.Successes.Count);
+            Assert.Single(host.Failures);
+        }
+
+        [Fact]
+        public void LongDestinationPath_LandsInTheShortFolderAndReportsTheRename()
+        {
+            string destination = Path.Combine(TestSupport.NewFolder(), new string('d', 120), new string('e', 120));
+            string shortFolder = TestSupport.NewFolder();
+            var host = new TestHost(destination);
+            var entry = TestSupport.ItemParams(new NoteItem { Subject = "Long note", HTMLBody = "<p>Note text.</p>" }, destination, "note");
+            entry.ShortFolderPath = shortFolder;
+
+            host.Writer.AddItem(null, entry);
+
+            string saved = Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/');
+            Assert.StartsWith(shortFolder, saved);
+            Assert.True(File.Exists(saved));
+            ExportFileInfoAssert(Assert.Single(host.Renames), saved);
+        }
+
+        static void ExportFileInfoAssert(TORTEZA.Writer.ExportFileInfo rename, string saved)
+        {
+            Assert.Contains("note", rename.OriginalFileName);
+            Assert.Equal(saved, rename.ChangedFileName.Replace('\\', '/'));
+        }
+    }
+}
