@@ -64,6 +64,33 @@ namespace PDFWriter.Tests
             }
         }
 
+        /// <summary>The files embedded in a PDF, by name.</summary>
+        internal static Dictionary<string, byte[]> EmbeddedFiles(string pdfPath)
+        {
+            string folder = NewFolder();
+            Run("pdfdetach", "-saveall -o \"" + folder + "\" \"" + pdfPath.Replace('\\', '/') + "\"");
+            var files = new Dictionary<string, byte[]>();
+            foreach (string file in Directory.GetFiles(folder))
+                files[Path.GetFileName(file)] = File.ReadAllBytes(file);
+            return files;
+        }
+
+        /// <summary>A one-page PDF holding the given text.</summary>
+        internal static byte[] OnePagePdf(string text)
+        {
+            using (var stream = new MemoryStream())
+            {
+                var document = new iTextSharp.text.Document();
+                iTextSharp.text.pdf.PdfWriter.GetInstance(document, stream);
+                document.Open();
+                document.Add(new iTextSharp.text.Paragraph(text));
+                document.Close();
+                return stream.ToArray();
+            }
+        }
+
+        internal static int PageCount(string pdfPath) => new iTextSharp.text.pdf.PdfReader(pdfPath.Replace('\\', '/')).NumberOfPages;
+
         internal static string PdfText(string pdfPath) => Run("pdftotext", "-layout \"" + pdfPath.Replace('\\', '/') + "\" -");
     }
 

@@ -1,0 +1,96 @@
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Text;
+using TORTEZA.SysMessagingItems;
+using TORTEZA.Writer.SysWriterCommon;
+using Xunit;
+
+namespace PDFWriter.Tests
+{
+    public class AttachmentTests
+    {
+        static readonly byte[] Notes = Encoding.UTF8.GetBytes("meeting notes");
+        static readonly byte[] Data = { 1, 2, 3, 4, 5 };
+
+        static string Eml() => TestSupport.WriteEml(TestSupport.NewFolder(), "Budget", "dave@example.org", "See attachments.",
+            ("notes.txt", Notes), ("data.bin", Data));
+
+        static Attachment File(string name, byte[] bytes) => new Attachment { FileName = name, DisplayName = name, Extension = Path.GetExtension(name), AsArray = bytes };
+
+        [Fact]
+        public void Pin_EmbedsEachAttachmentOfAMailWithItsBytes()
+        {
+            string destination = TestSupport.NewFolder();
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, TestSupport.MailParams(Eml(), destination, "Budget", new PDFSettings2 { SaveAttachOnPin = true }));
+
+            var embedded = TestSupport.EmbeddedFiles(Assert.Single(host.Successes).SavedFilePath);
+            Assert.Equal(Notes, embedded["notes.txt"]);
+            Assert.Equal(Data, embedded["data.bin"]);
+        }
+
+        [Theory]
+        [InlineData(".eml")]
+        [InlineData(".msg")]
+        public void Pin_WritesOutAnEmbeddedMailItemAndEmbedsIt(string extension)
+        {
+            string destination = TestSupport.NewFolder();
+            string eml = TestSupport.WriteEml(TestSupport.NewFolder(), "Forwarded", "erin@example.org", "Inner body.");
+            var embeddedMail = new Attachment { FileName = "Forwarded" + extension, Extension = extension, IsEmbeded = true, EmbeddedMessage = new Mail { m_strEMLFilePath = eml, Subject = "Forwarded" } };
+            var task = new TaskItem { Subject = "Follow up", Attachments = new ArrayList { embeddedMail } };
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, TestSupport.ItemParams(task, destination, "Follow up", new PDFSettings2 { SaveAttachOnPin = true }));
+
+            byte[] written = TestSupport.EmbeddedFiles(Assert.Single(host.Successes).SavedFilePath)["Forwarded" + extension];
+            if (extension == ".eml")
+                Assert.Equal(System.IO.File.ReadAllBytes(eml), written);
+            else
+                Assert.Equal(new byte[] { 0xD0, 0xCF, 0x11, 0xE0 }, written.Take(4).ToArray());
+        }
+
+        [Fact]
+        public void OnDisk_WritesAMailsAttachmentsIntoAFolderNamedAfterThePdf()
+        {
+            string destination = TestSupport.NewFolder();
+            var host = new TestHost(destination);
+            var settings = new PDFSettings2 { SaveAttachAsOnDisk = true, createFolderforAttach = true, SaveAttachNamingCon = "Subject+File Name" };
+
+            host.Writer.AddItem(null, TestSupport.MailParams(Eml(), destination, "Budget", settings));
+
+            Assert.Equal(Notes, System.IO.File.ReadAllBytes(Path.Combine(destination, "Budget", "Budget_notes.txt")));
+            Assert.Equal(Data, System.IO.File.ReadAllBytes(Path.Combine(destination, "Budget", "Budget_data.bin")));
+        }
+
+        [Fact]
+        public void OnDisk_WritesAnItemsAttachmentsIntoTheSharedAttachmentsFolder()
+        {
+            string destination = TestSupport.NewFolder();
+            var task = new TaskItem { Subject = "Plan", Attachments = new ArrayList { File("notes.txt", Notes) } };
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, TestSupport.ItemParams(task, destination, "Plan", new PDFSettings2 { SaveAttachAsOnDisk = true, SaveAttachNamingCon = "File Name" }));
+
+            Assert.Equal(Notes, System.IO.File.ReadAllBytes(Path.Combine(destination, "Attachments", "notes.txt")));
+        }
+
+        [Fact]
+        public void OnDisk_ExcludedExtensionsGoIntoThePdfInstead()
+        {
+            string destination = TestSupport.NewFolder();
+            var task = new TaskItem { Subject = "Plan", Attachments = new ArrayList { File("notes.txt", Notes), File("scan.pdf", TestSupport.OnePagePdf("Scanned page text")), File("data.bin", Data) } };
+            var entry = TestSupport.ItemParams(task, destination, "Plan", new PDFSettings2 { SaveAttachAsOnDisk = true, SaveAttachNamingCon = "File Name" });
+            entry.AttachmentExtensionExcludeList = new System.Collections.Generic.List<string> { ".pdf", ".bin" };
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, entry);
+
+            string pdf = Assert.Single(host.Successes).SavedFilePath;
+            Assert.Equal(new[] { "notes.txt" }, System.Array.ConvertAll(Directory.GetFiles(Path.Combine(destination, "Attachments")), Path.GetFileName));
+            Assert.Contains("Scanned page text", TestSupport.PdfText(pdf));
+            Assert.Equal(Data, TestSupport.EmbeddedFiles(pdf)["data.bin"]);
+        }
+    }
+}
