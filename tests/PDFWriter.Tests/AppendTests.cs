@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using TORTEZA.Writer.SysWriterCommon;
+using Xunit;
+
+namespace PDFWriter.Tests
+{
+    public class AppendTests
+    {
+        static byte[] Data(string name) => File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name));
+
+        static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAACgAAAAUCAIAAABwJOjsAAAAJElEQVR4nGM4ISc3IIhh1OJRi0ctHrV41OJRi0ctHrV45FgMAFLhLK5mrmiuAAAAAElFTkSuQmCC");
+
+        static byte[] Zip()
+        {
+            using (var stream = new MemoryStream())
+            {
+                using (var archive = new ZipArchive(stream, ZipArchiveMode.Create))
+                using (var writer = new StreamWriter(archive.CreateEntry("inside.txt").Open()))
+                    writer.Write("zipped");
+                return stream.ToArray();
+            }
+        }
+
+        [Fact]
+        public void Append_AddsPagesForEachConvertibleAttachmentAfterTheMailAndEmbedsTheRest()
+        {
+            string destination = TestSupport.NewFolder();
+            string folder = TestSupport.NewFolder();
+            string inner = TestSupport.WriteEml(folder, "Inner mail", "frank@example.org", "Inner body.", ("inner-note.txt", Encoding.UTF8.GetBytes("Inner attachment text")));
+            var msgMail = new TORTEZA.SysMessagingItems.Mail { m_strEMLFilePath = TestSupport.WriteEml(folder, "Msg mail", "hank@example.org", "Msg inner body.") };
+            string msg = Path.Combine(folder, "forwarded.msg");
+            new TORTEZA.MessagingHelper.MailManipulator().convertEmailItemToMsg(ref msgMail, msg, folder);
+            string eml = TestSupport.WriteEml(folder, "Everything", "gina@example.org", "Outer body.",
+                ("report.docx", Data("report.docx")), ("figures.xlsx", Data("figures.xlsx")), ("deck.pptx", Data("deck.pptx")),
+                ("notes.txt", Encoding.UTF8.GetBytes("Text attachment line")), ("pic.png", Png), ("scan.pdf", TestSupport.OnePagePdf("Scanned page text")),
+                ("forwarded.eml", File.ReadAllBytes(inner)), ("forwarded.msg", File.ReadAllBytes(msg)), ("archive.zip", Zip()), ("empty.txt", new byte[0]));
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, TestSupport.MailParams(eml, destination, "Everything", new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Portrait", SaveAttachAsAppend = true }));
+
+            string pdf = Assert.Single(host.Successes).SavedFilePath;
+            string[] pages = TestSupport.PdfText(pdf).Split('\f');
+            Assert.Contains("Outer body.", pages[0]);
+            foreach (string text in new[] { "Word attachment text", "Sheet cell text", "Slide attachment text", "Text attachment line", "Inner body.", "Inner attachment text", "Msg inner body.", "Scanned page text" })
+                Assert.Contains(pages.Skip(1), page => page.Contains(text));
+            Assert.Contains("image", TestSupport.Run("pdfimages", "-list \"" + pdf.Replace('\\', '/') + "\""));
+            Assert.Equal(new[] { "archive.zip", "empty.txt" }, TestSupport.EmbeddedFiles(pdf).Keys.OrderBy(k => k));
+        }
+    
+        [Fact]
+        public void Append_AddsTheAttachmentPagesAfterAnItem()
+        {
+            string destination = TestSupport.NewFolder();
+            var attachment = new TORTEZA.SysMessagingItems.Attachment { FileName = "notes.txt", Extension = ".txt", AsArray = Encoding.UTF8.GetBytes("Task attachment text") };
+            var task = new TORTEZA.SysMessagingItems.TaskItem { Subject = "Review", HTMLBody = "<p>Task body.</p>", Attachments = new System.Collections.ArrayList { attachment } };
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, TestSupport.ItemParams(task, destination, "Review", new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Portrait", SaveAttachAsAppend = true }));
+
+            string[] pages = TestSupport.PdfText(Assert.Single(host.Successes).SavedFilePath).Split('\f');
+            Assert.Contains("Task body.", pages[0]);
+            Assert.Contains("Task attachment text", pages[1]);
+        }
+    }
+}
