@@ -93,7 +93,7 @@ namespace PDFWriter
                     string[] atachedFiles = Directory.GetFiles(AttachmentSavepath);
                     foreach (string filePath in atachedFiles)
                     {
-                        PdfFileSpecification fs = PdfFileSpecification.FileEmbedded(pdfCopyProvider, filePath.ToString(), filePath.Substring(filePath.LastIndexOf('\\') + 1), null);
+                        PdfFileSpecification fs = PdfFileSpecification.FileEmbedded(pdfCopyProvider, filePath.ToString(), Path.GetFileName(filePath), null);
                         pdfCopyProvider.AddFileAttachment(fs);
                         fs = null;
                     }
@@ -132,7 +132,7 @@ namespace PDFWriter
                         {
                             try
                             {
-                                FileName = p_destinationPath.Substring(p_destinationPath.LastIndexOf('\\') + 1);
+                                FileName = Path.GetFileName(p_destinationPath);
                                 if (FileName.Contains(".PST")) FileName = FileName.Substring(0, FileName.LastIndexOf(".PST"));
                             }
                             catch (Exception ex)

@@ -37,7 +37,8 @@ namespace PDFWriter.Tests
 
         internal static CreateParams MailParams(string emlPath, string destination, string name, PDFSettings settings = null)
         {
-            var mail = new Mail { m_strEMLFilePath = emlPath, Subject = name, Attachments = new TORTEZA.MessagingHelper.MailManipulator().GetAttachmentFromEml(emlPath) };
+            var mail = new Mail { m_strEMLFilePath = emlPath, Subject = name, Attachments = new TORTEZA.MessagingHelper.MailManipulator().GetAttachmentFromEml(emlPath),
+                m_objMail_ID = new ItemID { m_objFolderID = new FolderID { m_objMailboxId = new MailboxID { m_strReaderID = "reader-1" } } } };
             return ItemParams(mail, destination, name, settings);
         }
 
