@@ -1,5 +1,4 @@
 // Stand-in for Aspose.Slides: a presentation is saved to PDF by LibreOffice.
-using System;
 using System.IO;
 using Stubs;
 
@@ -18,8 +17,6 @@ namespace Aspose.Slides
 
         public void Save(string fname, Export.SaveFormat format)
         {
-            if (format != Export.SaveFormat.Pdf)
-                throw new NotSupportedException("Only PDF output is available");
             ExternalPrograms.LibreOfficeToPdf(m_file, fname);
         }
     }
