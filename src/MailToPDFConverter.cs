@@ -153,7 +153,9 @@ namespace PDFWriter
             {
                 // When validation fails the method returns false before any path is picked,
                 // leaving SavedFilePath null and FileNameChanged false.
-                bool retavailhsk = objMethods.ValidateParameters(ObjParams.DestinationFolderPath, ObjParams.DestinationFileNameWithoutExtension, ObjParams.objGenericMsgItem);
+                string DestinationFileName = ObjParams.DestinationFileNameWithoutExtension;
+                bool retavailhsk = objMethods.ValidateParameters(ObjParams.DestinationFolderPath, ref DestinationFileName, ObjParams.objGenericMsgItem);
+                ObjParams.DestinationFileNameWithoutExtension = DestinationFileName;
                 if (!retavailhsk)
                 {
                     return blnRetVal;

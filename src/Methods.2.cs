@@ -34,7 +34,7 @@ namespace PDFWriter
     partial class Methods
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal bool ValidateParameters(string DestinationFolderPath, string DestinationFileName, GenericMessageItem objGenericMsgItem)
+        internal bool ValidateParameters(string DestinationFolderPath, ref string DestinationFileName, GenericMessageItem objGenericMsgItem)
         {
             bool blnIsValidParameter = true;
             try

@@ -330,7 +330,7 @@ namespace PDFWriter
                     // FileNotFoundException; other errors keep it for the next call.
                     if (Methods.m_DeleteFilePaths.Count > 0)
                     {
-                        foreach (string nextDirToBeDel in Methods.m_DeleteFilePaths)
+                        foreach (string nextDirToBeDel in Methods.m_DeleteFilePaths.ToArray())
                         {
                             try
                             {

@@ -60,5 +60,17 @@ namespace PDFWriter.Tests
             Assert.Equal("Fail To Export", Assert.Single(host.Failures).ErrorMsg);
             Assert.Empty(Directory.GetFiles(destination, "*", SearchOption.AllDirectories));
         }
+    
+        [Fact]
+        public void AddItem_MailWithoutFileName_IsSavedAsNoSubject()
+        {
+            string destination = TestSupport.NewFolder();
+            string eml = TestSupport.WriteEml(TestSupport.NewFolder(), "", "kim@example.org", "Body.");
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, TestSupport.MailParams(eml, destination, ""));
+
+            Assert.Equal(Path.Combine(destination, "No subject.pdf"), Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/'));
+        }
     }
 }
