@@ -26,7 +26,6 @@ using MailBee.Mime;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MessagingHelper;
 using Attachment = TORTEZA.SysMessagingItems.Attachment;
-using EmailMessage = TORTEZA.SysMessagingItems.EmailMessage;
 using CreateParams = TORTEZA.Writer.CreateParams;
 using Path = System.IO.Path;
 namespace PDFWriter

@@ -50,10 +50,6 @@ namespace TORTEZA.SysMessagingItems
         public Hashtable m_objCustomPropertiesHash { get; set; }
     }
 
-    public class EmailMessage : GenericMessageItem
-    {
-    }
-
     public class Mail : GenericMessageItem
     {
         public ItemID m_objMail_ID { get; set; }
