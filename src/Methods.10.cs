@@ -493,7 +493,7 @@ namespace PDFWriter
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void embed_content_loading(string p_embed_file, string p_folder_path, string p_temp_path,
-                                          TORTEZA.AttachFilterOptions p_attach_filter,
+                                          TORTEZA.MailExaminerCommon.AttachFilterOptions p_attach_filter,
                                           ref ArrayList p_strAttachs, int is_Recursive = 0)
         {
             string methodName = "embed_content_loading";

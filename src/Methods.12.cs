@@ -1,6 +1,7 @@
 #region NameSpaces...
 
 using TORTEZA;
+using TORTEZA.MailExaminerCommon;
 using TORTEZA.MessagingHelper;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.Writer;

@@ -408,7 +408,7 @@ namespace PDFWriter
                         switch (objWriterPara.pdfPageDetails.Paper_Size.ToLower())
                         {
                             case "letter":
-                                pSetup.PaperSize = Aspose.Cells.PaperSizeType.PaperLetter;
+                                pSetup.PaperSize = Aspose.Cells.PaperSizeType.PaperLetterTransverse;
                                 break;
                             case "a4":
                                 pSetup.PaperSize = Aspose.Cells.PaperSizeType.PaperA4;

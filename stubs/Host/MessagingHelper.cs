@@ -1,5 +1,5 @@
 // Stand-in for the host program's mail helper (TORTEZA.MessagingHelper) and its attachment
-// filter options type: EML attachments and mail items written out as EML go through NuGet MimeKit,
+// filter options type (TORTEZA.MailExaminerCommon): EML attachments and mail items written out as EML go through NuGet MimeKit,
 // as .msg through NuGet MsgKit.
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.Text;
 using MimeKit;
 using TORTEZA.SysMessagingItems;
 
-namespace TORTEZA
+namespace TORTEZA.MailExaminerCommon
 {
     /// <summary>Attachment filter options of the host; the plug-in only passes null for it.</summary>
     public class AttachFilterOptions

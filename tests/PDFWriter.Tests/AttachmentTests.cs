@@ -65,18 +65,6 @@ namespace PDFWriter.Tests
         }
 
         [Fact]
-        public void OnDisk_WritesAnItemsAttachmentsIntoTheSharedAttachmentsFolder()
-        {
-            string destination = TestSupport.NewFolder();
-            var task = new TaskItem { Subject = "Plan", Attachments = new ArrayList { File("notes.txt", Notes) } };
-            var host = new TestHost(destination);
-
-            host.Writer.AddItem(null, TestSupport.ItemParams(task, destination, "Plan", new PDFSettings2 { SaveAttachAsOnDisk = true, SaveAttachNamingCon = "File Name" }));
-
-            Assert.Equal(Notes, System.IO.File.ReadAllBytes(Path.Combine(destination, "Attachments", "notes.txt")));
-        }
-
-        [Fact]
         public void OnDisk_ExcludedExtensionsGoIntoThePdfInstead()
         {
             string destination = TestSupport.NewFolder();
@@ -89,6 +77,7 @@ namespace PDFWriter.Tests
 
             string pdf = Assert.Single(host.Successes).SavedFilePath;
             Assert.Equal(new[] { "notes.txt" }, System.Array.ConvertAll(Directory.GetFiles(Path.Combine(destination, "Attachments")), Path.GetFileName));
+            Assert.Equal(Notes, System.IO.File.ReadAllBytes(Path.Combine(destination, "Attachments", "notes.txt")));
             Assert.Contains("Scanned page text", TestSupport.PdfText(pdf));
             Assert.Equal(Data, TestSupport.EmbeddedFiles(pdf)["data.bin"]);
         }

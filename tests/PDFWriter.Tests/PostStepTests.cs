@@ -85,6 +85,7 @@ namespace PDFWriter.Tests
             host.Writer.AddItem(null, TestSupport.MailParams(TestSupport.WriteEml(folder, "Second mail", "jo@example.org", "Second body.", ("two.txt", Encoding.UTF8.GetBytes("two"))), destination, "Second mail", settings));
 
             string merged = Assert.Single(Directory.GetFiles(destination, "*.pdf"));
+            Assert.Equal(Path.GetFileName(destination) + ".pdf", Path.GetFileName(merged));
             string text = TestSupport.PdfText(merged);
             Assert.Contains("First body.", text);
             Assert.Contains("Second body.", text);
