@@ -963,6 +963,9 @@ namespace PDFWriter
                         case PDFWriteMode.PDFWriteWithNReco:
                             IsConvertedToPDF = HTMLToPDFromHtmlString(objParam.HtmlContent, objParam, out tempPdfFilePath);
                             break;
+                        default:
+                            // No write mode without a licence: the attachment steps below make no PDF either.
+                            return false;
                     }
                     objParam.HtmlContent = null;
 

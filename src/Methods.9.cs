@@ -179,9 +179,8 @@ namespace PDFWriter
                 if (objParam.HtmlContent != null)
                 {
 
-                    // Only the Aspose and NReco modes produce a file. Any other mode leaves
-                    // generatedPath empty, so File.Exists fails further down and the method
-                    // returns false.
+                    // Only the Aspose and NReco modes produce a file. Any other mode (no licence)
+                    // returns false here, before the attachment steps could make a PDF of their own.
                     switch (pDFWriteMode)
                     {
                         case PDFWriteMode.PDFWriteWithAspose:
@@ -190,6 +189,8 @@ namespace PDFWriter
                         case PDFWriteMode.PDFWriteWithNReco:
                             isPDF = HTMLToPDFromHtmlString(objParam.HtmlContent, objParam, out generatedPath);
                             break;
+                        default:
+                            return false;
                     }
                     // The HTML string is released as soon as the PDF exists, so large bodies are
                     // not held through the attachment steps.

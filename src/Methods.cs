@@ -41,7 +41,7 @@ namespace PDFWriter
         public static bool PDFWRITEWITHASPOSE = false;
 
         List<string> ProcessAttachments = new List<string>();
-        public static PDFWriteMode pDFWriteMode = PDFWriteMode.PDFWriteWithAspose;
+        public static PDFWriteMode pDFWriteMode = PDFWriteMode.None;
 
         internal static List<string> m_DeleteFilePaths = new List<string>();
         private object officeLocker_mail = new object();

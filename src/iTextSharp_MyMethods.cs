@@ -576,6 +576,7 @@ namespace PDFWriter
         public delegate void ExportFileNameChanged(ExportFileInfo p_exportFileNameChangedInfo);
         public enum PDFWriteMode
         {
+            None,
             PDFWriteWithAspose,
             PDFWriteWithNReco
         }

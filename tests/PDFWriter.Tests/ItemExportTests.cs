@@ -42,15 +42,8 @@ namespace PDFWriter.Tests
             string destination = TestSupport.NewFolder();
             var host = new TestHost(destination);
             Methods.pDFWriteMode = Methods.PDFWriteMode.PDFWriteWithNReco;
-            try
-            {
-                var settings = new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Landscape" };
-                host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "Wide task", HTMLBody = "<p>Wide body.</p>" }, destination, "wide", settings));
-            }
-            finally
-            {
-                Methods.pDFWriteMode = Methods.PDFWriteMode.PDFWriteWithAspose;
-            }
+            var settings = new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Landscape" };
+            host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "Wide task", HTMLBody = "<p>Wide body.</p>" }, destination, "wide", settings));
 
             string pdf = Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/');
             Assert.Contains("Wide body.", TestSupport.PdfText(pdf));

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -10,6 +11,40 @@ namespace PDFWriter.Tests
 {
     public class MailExportTests
     {
+        [Fact]
+        public void WithoutLicence_TheWriterStartsButExportsNoMail()
+        {
+            // The write mode is static and the other tests set it, so this host runs in a new
+            // application domain, where the plug-in starts as in a newly started host process.
+            string destination = TestSupport.NewFolder();
+            AppDomain domain = AppDomain.CreateDomain("unlicensed host", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData("destination", destination);
+                domain.DoCallBack(ExportOneMailWithNothingSet);
+                Assert.NotEqual(Guid.Empty, domain.GetData("writerId"));
+                Assert.Equal(false, domain.GetData("exported"));
+                Assert.Equal(new[] { "failure: Fail To Export" }, domain.GetData("events"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+            Assert.Empty(Directory.GetFiles(destination, "*.pdf", SearchOption.AllDirectories));
+        }
+
+        static void ExportOneMailWithNothingSet()
+        {
+            AppDomain current = AppDomain.CurrentDomain;
+            string destination = (string)current.GetData("destination");
+            string eml = TestSupport.WriteEml(TestSupport.NewFolder(), "Unlicensed", "eve@example.org", "Body.", ("scan.pdf", TestSupport.OnePagePdf("Scanned page")));
+            var host = new TestHost(destination, setWriteMode: false);
+            current.SetData("writerId", host.Writer.GetWriterID());
+            var settings = new PDFSettings2 { SaveAttachAsAppend = true };
+            current.SetData("exported", host.Writer.AddItem(null, TestSupport.MailParams(eml, destination, "Unlicensed", settings)));
+            current.SetData("events", host.Failures.Select(info => "failure: " + info.ErrorMsg).Concat(host.Successes.Select(info => "success")).ToArray());
+        }
+
         [Fact]
         public void AddItem_WritesTheMailAsPdfAndReportsItsPath()
         {
@@ -61,6 +96,21 @@ namespace PDFWriter.Tests
             Assert.Empty(Directory.GetFiles(destination, "*", SearchOption.AllDirectories));
         }
     
+        [Fact]
+        public void AddItem_MailWithoutDestinationFolder_ReportsFailureAndWritesNothing()
+        {
+            string eml = TestSupport.WriteEml(TestSupport.NewFolder(), "Nowhere", "lee@example.org", "Body.");
+            CreateParams entry = TestSupport.MailParams(eml, "", "Nowhere");
+            var host = new TestHost(TestSupport.NewFolder());
+
+            Assert.False(host.Writer.AddItem(null, entry));
+
+            Assert.Empty(host.Successes);
+            Assert.Equal("Fail To Export", Assert.Single(host.Failures).ErrorMsg);
+            Assert.Empty(Directory.GetFiles(entry.TempStorageFolderPath, "*", SearchOption.AllDirectories));
+            Assert.False(File.Exists("/Nowhere.pdf"));
+        }
+
         [Fact]
         public void AddItem_MailWithoutFileName_IsSavedAsNoSubject()
         {

@@ -90,8 +90,6 @@ namespace PDFWriter.Tests
             }
         }
 
-        internal static int PageCount(string pdfPath) => new iTextSharp.text.pdf.PdfReader(pdfPath.Replace('\\', '/')).NumberOfPages;
-
         internal static string PdfText(string pdfPath) => Run("pdftotext", "-layout \"" + pdfPath.Replace('\\', '/') + "\" -");
     }
 
@@ -103,9 +101,13 @@ namespace PDFWriter.Tests
         internal readonly List<ItemInfo> Failures = new List<ItemInfo>();
         internal readonly List<ExportFileInfo> Renames = new List<ExportFileInfo>();
 
-        internal TestHost(string destination)
+        /// <param name="setWriteMode">The licence check refuses here, so the write mode stays None and
+        /// nothing is exported; the tests begin behind the check by setting the mode themselves.</param>
+        internal TestHost(string destination, bool setWriteMode = true)
         {
             Writer = (TORTEZA.Writer.PDFWriter)new PDFWriterFactory().CreateInstance(new CreateWriterParams { DestinationFolderPath = destination });
+            if (setWriteMode)
+                Methods.pDFWriteMode = Methods.PDFWriteMode.PDFWriteWithAspose;
             Writer.OnExportSuccess += info => Successes.Add(info);
             Writer.OnExportFailure += info => Failures.Add(info);
             Writer.OnFileNameChanged += info => Renames.Add(info);
