@@ -1,6 +1,6 @@
 // Stand-in for the host program's mail helper (TORTEZA.MessagingHelper) and its attachment
-// filter options type (TORTEZA.MailExaminerCommon): EML attachments and mail items written out as EML go through NuGet MimeKit,
-// as .msg through NuGet MsgKit.
+// filter options type (TORTEZA.MailExaminerCommon): EML attachments and mail items written out
+// as EML go through NuGet MimeKit, as .msg through NuGet MsgKit.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
