@@ -484,12 +484,12 @@ namespace PDFWriter
 
                     // When raw header text exists, it is read again from the file by
                     // GetInternateHeaderFromChilkat. Otherwise each parsed header is listed with
-                    // angle brackets escaped, because those values are not inside the <xmp> block.
+                    // angle brackets escaped, because those values are not inside the <pre> block.
                     if (!string.IsNullOrEmpty(objMimeMessage.RawHeader))
                     {
-                        // Inside <xmp> the text is shown as it is, so header lines keep their
-                        // breaks and need no escaping.
-                        sBuilder.Append("<xmp>" + GetInternateHeaderFromChilkat(p_strMailFile) + " </xmp>");
+                        // The <pre> block keeps the header lines' breaks. The text is HTML-encoded,
+                        // so markup in a header is shown as it is and cannot end the block.
+                        sBuilder.Append("<pre>" + System.Net.WebUtility.HtmlEncode(GetInternateHeaderFromChilkat(p_strMailFile)) + " </pre>");
                     }
                     else
                     {
@@ -505,7 +505,7 @@ namespace PDFWriter
                     sBuilder.Append("<html><font size=" + p_objParams.pdfPageDetails.Font_Size + " color="
                         + p_objParams.pdfPageDetails.Font_Color + " face=\"" + p_objParams.pdfPageDetails.Font_Family + "\">");
                     sBuilder.Append("<b>Email Header:</b> <br>");
-                    sBuilder.Append("<xmp>" + objdbMail.TransportMessageHeader + " </xmp>");
+                    sBuilder.Append("<pre>" + System.Net.WebUtility.HtmlEncode(objdbMail.TransportMessageHeader) + " </pre>");
                     sBuilder.Append("</html>");
                 }
 
@@ -722,7 +722,7 @@ namespace PDFWriter
                     // If the destination folder cannot be made for a reason other than IO, the PDF
                     // goes into the folder of the last long-path issue file, keeping its file
                     // name. This needs ProcessLongPath to have set IssueFilePath first.
-                    str = MessageClass.IssueFilePath;
+                    str = MessageClass.IssueFilePath.Substring(0, MessageClass.IssueFilePath.LastIndexOf("\\"));
 
                     Directory.CreateDirectory(str);
                     str = str + "\\" + Path.GetFileName(destinationFilePath);
@@ -750,8 +750,9 @@ namespace PDFWriter
                     string newFilePath = GetNewFilePathIfFileAlreadyExists(destinationFilePath, saveAttachInNativeFormat);
                     
                     // The loop runs at most once, since every path ends in break. When
-                    // p_diskFullInfo is false no copy is done at all, yet SavedFilePath is still
-                    // set to the target path.
+                    // p_diskFullInfo is false no copy is done at all, and the result is false with
+                    // no SavedFilePath.
+                    convertstatus = p_diskFullInfo;
                     while (p_diskFullInfo)
                     {
                         try
@@ -778,7 +779,8 @@ namespace PDFWriter
                             }
                         }
                     }
-                    SavedFilePath = newFilePath;
+                    if (convertstatus)
+                        SavedFilePath = newFilePath;
                 }
                 
                 // The temp PDF is deleted only on the normal path. After an exception it may be
@@ -1032,20 +1034,21 @@ namespace PDFWriter
                 }
                 catch (Exception objException)
                 {
-                    str = MessageClass.IssueFilePath;
+                    str = MessageClass.IssueFilePath.Substring(0, MessageClass.IssueFilePath.LastIndexOf("\\"));
 
                     Directory.CreateDirectory(str);
                     str = str + "\\" + Path.GetFileName(vDestPdfFilePath);
                     vDestPdfFilePath = str;
                 }
-                // With watermark details set, this method writes nothing to the destination and
-                // returns the HTML conversion result.
+                // With watermark details set, AddWatermark writes the watermarked PDF to a free
+                // name at the destination instead of the plain copy.
                 if (objParam.watermarkDetails == null)
                 {
                     string newFilePath = GetNewFilePathIfFileAlreadyExists(vDestPdfFilePath, false);
                     // As in convertToPDF, this loop copies at most once and only when
-                    // p_diskFullInfo is true. Otherwise IsConvertedToPDF keeps the value from the
-                    // HTML step, and SavedFilePath names a file that was not written.
+                    // p_diskFullInfo is true. Otherwise the result is false and SavedFilePath
+                    // stays empty.
+                    IsConvertedToPDF = false;
                     while (p_diskFullInfo)
                     {
                         try
@@ -1073,7 +1076,16 @@ namespace PDFWriter
                             }
                         }
                     }
-                    SavedFilePath = newFilePath;
+                    if (IsConvertedToPDF)
+                        SavedFilePath = newFilePath;
+                }
+                else
+                {
+                    objParam.watermarkDetails.sourcePath = tempPdfFilePath;
+                    objParam.watermarkDetails.destinationPath = GetNewFilePathIfFileAlreadyExists(vDestPdfFilePath, false);
+                    IsConvertedToPDF = AddWatermark(objParam.watermarkDetails);
+                    if (IsConvertedToPDF)
+                        SavedFilePath = objParam.watermarkDetails.destinationPath;
                 }
 
                 try
@@ -1091,6 +1103,7 @@ namespace PDFWriter
             }
             catch (Exception ex)
             {
+                IsConvertedToPDF = false;
                 MessageClass.ObjLogger.Error("PDFMethodClass ->ConvertEmailToPDF", ex);
                 MessageClass.ObjLogger.Error("Stack Strace :: " + ex.StackTrace);
             }

@@ -68,10 +68,11 @@ namespace PDFWriter
                             MessageClass.ObjLogger.Error("Methods->GeneratePdfBates :: ", exp);
                         }
                     }
-                    // The temp name comes only from a random integer. CreateNew throws if that
-                    // name already exists, and the catch then makes this call return null.
+                    // The temp name is a new GUID, so two calls in the same clock tick do not pick
+                    // the same name. CreateNew throws if the name already exists, and the catch
+                    // then makes this call return null.
                     rand = new Random();
-                    tempPdfPath = objParam.TempStorageFolderPath + "\\" + rand.Next().ToString() + ".pdf";
+                    tempPdfPath = objParam.TempStorageFolderPath + "\\" + Guid.NewGuid().ToString() + ".pdf";
                     fs = new FileStream(tempPdfPath, FileMode.CreateNew);
                     fs.Write(pdf, 0, pdf.Length);
                     fs.Close();
@@ -101,12 +102,13 @@ namespace PDFWriter
         {
             byte[] pdfBytes = null;
             string batesNo = null;
+            ipdf.PdfReader pdfReader = null;
             try
             {
                 string dateFormat = null;
                 // iTextSharp page numbers are 1-based, so the loop below runs from 1 to
                 // NumberOfPages inclusive.
-                ipdf.PdfReader pdfReader = new ipdf.PdfReader(pdfFile);
+                pdfReader = new ipdf.PdfReader(pdfFile);
                 if (p_objParam.pdfPageDetails.PdfBatesNum != null)
                     batesNo = p_objParam.pdfPageDetails.PdfBatesNum.PrefixText;
 
@@ -181,6 +183,8 @@ namespace PDFWriter
             {
                 MessageClass.ObjLogger.Error("Methods->writeBatesNumber :: ", exec);
                 MessageClass.ObjLogger.Error("Stack Strace :: " + exec.StackTrace);
+                if (pdfReader != null)
+                    pdfReader.Close();
                 batesNumber = null;
                 return pdfBytes;
             }
@@ -551,10 +555,10 @@ namespace PDFWriter
             return setBatesNumberOnPage(leadingZero + constPage, leadingZeroFile + constFile, p_objParam);
         }
         /// <summary>
-        /// When a file digit count is set, the text carries the file number and the page number is
-        /// left out. Otherwise it carries the page number. For example, with file prefix "F", file
-        /// number "0007", separator "-", page prefix "P" and empty suffixes, the result is
-        /// "F0007-P".
+        /// When a file digit count is set, the text carries the file number before the page number.
+        /// Otherwise it carries the page number only. For example, with file prefix "F", file
+        /// number "0007", separator "-", page prefix "P", page number "000012" and empty suffixes,
+        /// the result is "F0007-P000012".
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string setBatesNumberOnPage(string batesNumber, string formatForFile, CreateParams p_objParam)
@@ -565,7 +569,7 @@ namespace PDFWriter
                 if (p_objParam.pdfPageDetails.PdfBatesNum != null)
                 {
                     if (!string.IsNullOrEmpty(p_objParam.pdfPageDetails.PdfBatesNum.BatesNoOfDigitForFile))
-                        return p_objParam.pdfPageDetails.PdfBatesNum.PrefixTextForFile + formatForFile + p_objParam.pdfPageDetails.PdfBatesNum.SufixTextForFile + p_objParam.pdfPageDetails.PdfBatesNum.TextSeperator + p_objParam.pdfPageDetails.PdfBatesNum.PrefixText + p_objParam.pdfPageDetails.PdfBatesNum.SufixText;
+                        return p_objParam.pdfPageDetails.PdfBatesNum.PrefixTextForFile + formatForFile + p_objParam.pdfPageDetails.PdfBatesNum.SufixTextForFile + p_objParam.pdfPageDetails.PdfBatesNum.TextSeperator + p_objParam.pdfPageDetails.PdfBatesNum.PrefixText + batesNumber + p_objParam.pdfPageDetails.PdfBatesNum.SufixText;
                     else
                         return p_objParam.pdfPageDetails.PdfBatesNum.PrefixTextForFile + p_objParam.pdfPageDetails.PdfBatesNum.SufixTextForFile + p_objParam.pdfPageDetails.PdfBatesNum.TextSeperator + p_objParam.pdfPageDetails.PdfBatesNum.PrefixText + batesNumber + p_objParam.pdfPageDetails.PdfBatesNum.SufixText;
                 }
@@ -626,8 +630,8 @@ namespace PDFWriter
         #region Mail Properties
         /// <summary>
         /// Appends a page listing the mail's properties after the document, then deletes the input
-        /// PDF and the generated page. The merged file is always written to the fixed name
-        /// with_AllProp.pdf in the temp folder.
+        /// PDF (once the merged file is written) and the generated page. The merged file is always
+        /// written to the fixed name with_AllProp.pdf in the temp folder.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string AppendAllProperties(string OutPdfPath, CreateParams objParam)
@@ -703,11 +707,11 @@ namespace PDFWriter
                     objCon.Merge(inputfilelist, tempPdfPath);
                 }
 
-                // Deletion failures are ignored on purpose. The merge result is already written by
-                // this point.
+                // Deletion failures are ignored on purpose. The input PDF is deleted only when the
+                // merge result was written; otherwise it is kept and returned.
                 try
                 {
-                    if (!string.IsNullOrEmpty(OutPdfPath) && File.Exists(OutPdfPath))
+                    if (!string.IsNullOrEmpty(OutPdfPath) && File.Exists(OutPdfPath) && File.Exists(tempPdfPath))
                         File.Delete(OutPdfPath);
                     if (!string.IsNullOrEmpty(attachmentFilePath) && File.Exists(attachmentFilePath))
                         File.Delete(attachmentFilePath);
@@ -716,14 +720,15 @@ namespace PDFWriter
                 {
                 }
                 str_mailProp = null;
-                // The merged path is returned. file_name is set only after the steps above, so it
-                // stays null if an earlier exception is caught.
-                file_name = tempPdfPath;
+                // The merged path is returned, or the input path when no merged file was written.
+                // On an exception the result is null.
+                file_name = File.Exists(tempPdfPath) ? tempPdfPath : OutPdfPath;
             }
             catch (Exception exec)
             {
                 MessageClass.ObjLogger.Error("Methods->AppendAllProperties :: ", exec);
                 MessageClass.ObjLogger.Error("Stack Strace :: " + exec.StackTrace);
+                file_name = null;
             }
             finally
             {
@@ -741,7 +746,7 @@ namespace PDFWriter
         #region RTF Script
         /// <summary>
         /// Appends the mail's raw RTF source as its own page after the document. With no RTF body,
-        /// it returns the input path unchanged and does not merge.
+        /// or when no merged file is written, it returns the input path and keeps that file.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string ExportRTFScript(string OutPdfPath, CreateParams objParam)
@@ -772,6 +777,10 @@ namespace PDFWriter
                 file_name = objParam.TempStorageFolderPath + "\\RScript.html";
                 html_string = str_mailProp.ToString();
 
+                // A leftover merged file from an earlier run is deleted, so only this merge can
+                // write it. The input PDF is deleted only when the merged file was written.
+                if (File.Exists(tempPdfPath))
+                    File.Delete(tempPdfPath);
                 if (HTMLToPDFromHtmlString(html_string, objParam, out attachmentFilePath))
                 {
                     inputfilelist.Add(attachmentFilePath);
@@ -779,7 +788,7 @@ namespace PDFWriter
                 }
                 try
                 {
-                    if (!string.IsNullOrEmpty(OutPdfPath) && File.Exists(OutPdfPath))
+                    if (!string.IsNullOrEmpty(OutPdfPath) && File.Exists(OutPdfPath) && File.Exists(tempPdfPath))
                         File.Delete(OutPdfPath);
                     if (!string.IsNullOrEmpty(attachmentFilePath) && File.Exists(attachmentFilePath))
                         File.Delete(attachmentFilePath);
@@ -808,7 +817,7 @@ namespace PDFWriter
                     inputfilelist = null;
             }
 
-            return tempPdfPath;
+            return File.Exists(tempPdfPath) ? tempPdfPath : OutPdfPath;
         }
         #endregion
 
@@ -842,6 +851,10 @@ namespace PDFWriter
                 html_body = str_mailProp.ToString();
                 file_name = objParam.TempStorageFolderPath + "\\Cus.html";
 
+                // A leftover merged file from an earlier run is deleted, so only this merge can
+                // write it.
+                if (File.Exists(tempPdfPath))
+                    File.Delete(tempPdfPath);
                 if (HTMLToPDFromHtmlString(html_body, objParam, out attachmentFilePath))
                 {
                     inputfilelist.Add(attachmentFilePath);
@@ -851,9 +864,9 @@ namespace PDFWriter
                 }
                 try
                 {
-                    // The input PDF and the generated page are deleted after the merge. Any
-                    // failure to delete is ignored.
-                    if (!string.IsNullOrEmpty(OutPdfPath) && File.Exists(OutPdfPath))
+                    // The input PDF is deleted only when the merged file was written, and the
+                    // generated page after the merge. Any failure to delete is ignored.
+                    if (!string.IsNullOrEmpty(OutPdfPath) && File.Exists(OutPdfPath) && File.Exists(tempPdfPath))
                         File.Delete(OutPdfPath);
                     if (!string.IsNullOrEmpty(attachmentFilePath) && File.Exists(attachmentFilePath))
                         File.Delete(attachmentFilePath);
@@ -873,7 +886,7 @@ namespace PDFWriter
                     str_mailProp = null;
             }
 
-            return tempPdfPath;
+            return File.Exists(tempPdfPath) ? tempPdfPath : OutPdfPath;
         }
         #endregion
 

@@ -51,7 +51,7 @@ namespace PDFWriter
                 objConverToPDF = new ConvertToPDF();
                 objmail = (Mail)objParam.objGenericMsgItem;
 
-                if (oMail.BodyHtmlText != "")
+                if (oMail != null && oMail.BodyHtmlText != "")
                     strHTMLScriptContent = oMail.BodyHtmlText;
                 else if ((objmail.HTMLBody != null) || !string.IsNullOrEmpty(objmail.HTMLBody))
                     strHTMLScriptContent = objmail.HTMLBody;
@@ -60,20 +60,22 @@ namespace PDFWriter
 
                 sbScriptContent.Append("<html><font face=\"Courier New,Arial\" size=4>");
                 sbScriptContent.Append("<b>HTML Script:</b> ");
-                sbScriptContent.Append("<span style='max-width:700px;word-wrap:break-word;'><xmp>" + strHTMLScriptContent + "</xmp></span></html>");
+                sbScriptContent.Append("<span style='max-width:700px;word-wrap:break-word;'><pre>" + System.Net.WebUtility.HtmlEncode(strHTMLScriptContent) + "</pre></span></html>");
                 strHTMLScriptFile = objParam.TempStorageFolderPath + "\\" + "HScript.html";
                 strHTMLScriptContent = sbScriptContent.ToString();
 
-                //HTML to PDF
+                //HTML to PDF; a leftover merged file is deleted first, so only this merge can write it
+                if (File.Exists(strOutPDFForHTMLScript))
+                    File.Delete(strOutPDFForHTMLScript);
                 if (HTMLToPDFromHtmlString(strHTMLScriptContent, objParam, out pdfPath))
                 {
                     lsstMergFiles.Add(pdfPath);
                     objConverToPDF.Merge(lsstMergFiles, strOutPDFForHTMLScript);
                 }
-                //File deletion
+                //File deletion; the input PDF only when the merged file was written
                 try
                 {
-                    if (!string.IsNullOrEmpty(OutPdfPath) && File.Exists(OutPdfPath))
+                    if (!string.IsNullOrEmpty(OutPdfPath) && File.Exists(OutPdfPath) && File.Exists(strOutPDFForHTMLScript))
                         File.Delete(OutPdfPath);
                     if (!string.IsNullOrEmpty(pdfPath) && File.Exists(pdfPath))
                         File.Delete(pdfPath);
@@ -99,7 +101,7 @@ namespace PDFWriter
                     objConverToPDF = null;
                 }
             }
-            return strOutPDFForHTMLScript;
+            return File.Exists(strOutPDFForHTMLScript) ? strOutPDFForHTMLScript : OutPdfPath;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool _GenerateHtmlForEmail(out string htmlContent, string emlFile, CreateParams objWriterParam, string tempFolder, bool p_MailBee)
@@ -129,9 +131,9 @@ namespace PDFWriter
                         objmsgatt.MsgAsUnicode = true;
                         objmsgatt.MsgToEml(emlFile, convertedEmlfile);
                         objmsgatt = null;
-                        _GenerateHtmlForEmail(out htmlContent, convertedEmlfile, objWriterParam, tempFolder, p_MailBee);
+                        conversionDone = _GenerateHtmlForEmail(out htmlContent, convertedEmlfile, objWriterParam, tempFolder, p_MailBee);
                         convertedEmlfile = null;
-                        return true;
+                        return conversionDone;
                     }
                     catch (Exception ex)
                     {
@@ -159,7 +161,7 @@ namespace PDFWriter
                     EmailAddressCollection lstTo = oMessage.To;
                     int toCount = lstTo.Count;
                     stbHeaderContent.Append("<tr><td style = 'vertical-align:top;'><b>To:</b> </td>");
-                    stbHeaderContent.Append("<td>" + lstTo.ToString() + "</td>");
+                    stbHeaderContent.Append("<td>" + _FormatHtmlTag(lstTo.ToString()) + "</td>");
                     stbHeaderContent.Append("</tr>");
                     stbHeaderContent.Append("<br>");
                     string cc = null;
@@ -172,7 +174,7 @@ namespace PDFWriter
                     }
 
                     stbHeaderContent.Append("<tr><td style = 'vertical-align:top;'><b>Cc:</b> </td>");
-                    stbHeaderContent.Append("<td>" + cc.ToString() + "</td>");
+                    stbHeaderContent.Append("<td>" + _FormatHtmlTag(cc) + "</td>");
                     stbHeaderContent.Append("</tr>");
                     stbHeaderContent.Append("<br>");
 
@@ -183,7 +185,7 @@ namespace PDFWriter
                         bcc = bcc.TrimEnd(',');
                         toCount = lstTo.Count;
                         stbHeaderContent.Append("<tr><td style = 'vertical-align:top;'><b>Bcc:</b> </td>");
-                        stbHeaderContent.Append("<td>" + bcc.ToString() + "</td>");
+                        stbHeaderContent.Append("<td>" + _FormatHtmlTag(bcc) + "</td>");
                         stbHeaderContent.Append("</tr>");
                         stbHeaderContent.Append("<br>");
                     }
@@ -316,7 +318,7 @@ namespace PDFWriter
                 rand = new Random();
                 saveName = objWriterParam.TempStorageFolderPath + "\\" + rand.Next().ToString() + ".pdf";
                 objHTMLToPDF = ApplyPDFPageSettings(objWriterParam);
-                pdfBuf = objHTMLToPDF.GeneratePdf(htmlName);
+                pdfBuf = objHTMLToPDF.GeneratePdf(File.ReadAllText(htmlName));
                 string fileName = System.IO.Path.GetFileName(saveName);
                 FileStream fs = new FileStream(saveName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
                 fs.Write(pdfBuf, 0, pdfBuf.Length);
@@ -334,6 +336,7 @@ namespace PDFWriter
             }
             catch (Exception ex)
             {
+                retValue = false;
                 MessageClass.ObjLogger.Error("Methods->HTMLToPDFConvert :: ", ex);
                 MessageClass.ObjLogger.Error("Stack Strace :: " + ex.StackTrace);
             }
@@ -594,8 +597,8 @@ namespace PDFWriter
                     space = 6;
                 objHTMLToPDF = new NReco.PdfGenerator.HtmlToPdfConverter();
                 paperSize = GetPageSize(objWriterParam);
-                objHTMLToPDF.Size = (NReco.PdfGenerator.PageSize)Enum.Parse(typeof(NReco.PdfGenerator.PageSize), paperSize);
-                objHTMLToPDF.Orientation = (NReco.PdfGenerator.PageOrientation)Enum.Parse(typeof(NReco.PdfGenerator.PageOrientation), objWriterParam.pdfPageDetails.Paper_Orientation);
+                objHTMLToPDF.Size = (NReco.PdfGenerator.PageSize)Enum.Parse(typeof(NReco.PdfGenerator.PageSize), paperSize, true);
+                objHTMLToPDF.Orientation = (NReco.PdfGenerator.PageOrientation)Enum.Parse(typeof(NReco.PdfGenerator.PageOrientation), objWriterParam.pdfPageDetails.Paper_Orientation, true);
                 objHTMLToPDF.PageFooterHtml = "<font size=4 color=" + objWriterParam.pdfPageDetails.Font_Color + " face=\"" + objWriterParam.pdfPageDetails.Font_Family + "\">" + ((TORTEZA.Writer.SysWriterCommon.PDFSettings2)objWriterParam.pdfPageDetails).PageFooterText + "</font>";
                 objHTMLToPDF.PageHeaderHtml = "<font size=4 color=" + objWriterParam.pdfPageDetails.Font_Color + " face=\"" + objWriterParam.pdfPageDetails.Font_Family + "\">" + ((TORTEZA.Writer.SysWriterCommon.PDFSettings2)objWriterParam.pdfPageDetails).PageHeaderText + "</font>";
 
@@ -769,6 +772,8 @@ namespace PDFWriter
             {
                 MessageClass.ObjLogger.Error("Methods->AttachAttachmnts :: ", ex);
                 MessageClass.ObjLogger.Error("Stack Strace :: " + ex.StackTrace);
+                // The input PDF is kept and returned; the new file was not completed.
+                return p_strPDFPath;
             }
             finally
             {

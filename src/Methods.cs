@@ -154,6 +154,7 @@ namespace PDFWriter
             PdfReader pdfReader = null;
             Rectangle psize = null;
             PdfStamper pdfStamper = null;
+            FileStream fsDestination = null;
             bool bSuccess = true;
 
             try
@@ -178,8 +179,9 @@ namespace PDFWriter
                         // watermark is positioned. Only page 1 is measured, and that one position
                         // is reused on every page.
                         Rectangle psizeR = pdfReader.GetPageSizeWithRotation(1);
-                        //We create a stream for writing the new pdf file
-                        pdfStamper = new PdfStamper(pdfReader, new FileStream(p_WatermarkDetails.destinationPath, FileMode.Append));
+                        //We create a stream for writing the new pdf file; an existing file is replaced
+                        fsDestination = new FileStream(p_WatermarkDetails.destinationPath, FileMode.Create);
+                        pdfStamper = new PdfStamper(pdfReader, fsDestination);
 
                         //Create our watermark image using the passed image path
                         iTextSharp.text.Image imgWatermark = iTextSharp.text.Image.GetInstance(p_WatermarkDetails.ImagePath);
@@ -296,6 +298,11 @@ namespace PDFWriter
                 if (pdfReader != null)
                     pdfReader.Close();
                 pdfReader = null;
+                // Closing the stamper closes the stream too; this closes it when the stamper was
+                // never made.
+                if (fsDestination != null)
+                    fsDestination.Close();
+                fsDestination = null;
             }
             return bSuccess;
         }
@@ -591,20 +598,21 @@ namespace PDFWriter
                 // Remove HEAD tag
                 str = Regex.Replace(str, "<( )*head([^>])*>", "<head>", RegexOptions.IgnoreCase);
                 str = Regex.Replace(str, "(<( )*(/)( )*head( )*>)", "</head>", RegexOptions.IgnoreCase);
-                // The greedy ".*" matches from the first opening tag to the last closing tag, so
-                // with several script or style blocks everything between them is removed too. The
-                // tags are normalised first so that this match finds them.
+                // The greedy ".*" matches from the first opening head tag to the last closing
+                // one. The script and style matches below are lazy (".*?"), so each block is
+                // removed on its own and the text between two blocks stays. The tags are
+                // normalised first so that these matches find them.
                 str = Regex.Replace(str, "(<head>).*(</head>)", string.Empty, RegexOptions.IgnoreCase);
 
                 // Remove any JavaScript
                 str = Regex.Replace(str, "<( )*script([^>])*>", "<script>", RegexOptions.IgnoreCase);
                 str = Regex.Replace(str, "(<( )*(/)( )*script( )*>)", "</script>", RegexOptions.IgnoreCase);
-                str = Regex.Replace(str, "(<script>).*(</script>)", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, "(<script>).*?(</script>)", string.Empty, RegexOptions.IgnoreCase);
 
                 // Remove any CSS
                 str = Regex.Replace(str, "<( )*style([^>])*>", "<style>", RegexOptions.IgnoreCase);
                 str = Regex.Replace(str, "(<( )*(/)( )*style( )*>)", "</style>", RegexOptions.IgnoreCase);
-                str = Regex.Replace(str, "(<style>).*(</style>)", string.Empty, RegexOptions.IgnoreCase);
+                str = Regex.Replace(str, "(<style>).*?(</style>)", string.Empty, RegexOptions.IgnoreCase);
 
                 // Insert tabs in spaces of <td> tags              
                 str = Regex.Replace(str, "<( )*td([^>])*>", "\t", RegexOptions.IgnoreCase);
@@ -814,9 +822,10 @@ namespace PDFWriter
             }
             finally
             {
-                // If the RichTextBox constructor itself throws, RTB1 is still null here and
-                // Dispose throws a NullReferenceException out of the finally block.
-                RTB1.Dispose();
+                // If the RichTextBox constructor itself throws, RTB1 is still null here and there
+                // is nothing to dispose.
+                if (RTB1 != null)
+                    RTB1.Dispose();
                 RTB1 = null;
             }
 

@@ -12,7 +12,7 @@ namespace PDFWriter.Tests
     {
         static byte[] Data(string name) => File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name));
 
-        static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAACgAAAAUCAIAAABwJOjsAAAAJElEQVR4nGM4ISc3IIhh1OJRi0ctHrV41OJRi0ctHrV45FgMAFLhLK5mrmiuAAAAAElFTkSuQmCC");
+        internal static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAACgAAAAUCAIAAABwJOjsAAAAJElEQVR4nGM4ISc3IIhh1OJRi0ctHrV41OJRi0ctHrV45FgMAFLhLK5mrmiuAAAAAElFTkSuQmCC");
 
         static byte[] Zip()
         {
@@ -51,6 +51,20 @@ namespace PDFWriter.Tests
             Assert.Equal(new[] { "archive.zip", "empty.txt" }, TestSupport.EmbeddedFiles(pdf).Keys.OrderBy(k => k));
         }
     
+        [Fact]
+        public void MsgToHtml_ReportsAFailedRenderingOfTheConvertedMail()
+        {
+            // No host call makes the converted mail fail, so the rendering is called directly with a
+            // temp folder that cannot be made, where the mail's attachment cannot be saved.
+            string folder = TestSupport.NewFolder();
+            var msgMail = new TORTEZA.SysMessagingItems.Mail { m_strEMLFilePath = TestSupport.WriteEml(folder, "With file", "hank@example.org", "Body.", ("notes.txt", Encoding.UTF8.GetBytes("notes"))) };
+            string msg = Path.Combine(folder, "mail.msg");
+            new TORTEZA.MessagingHelper.MailManipulator().convertEmailItemToMsg(ref msgMail, msg, folder);
+            var entry = TestSupport.MailParams(msgMail.m_strEMLFilePath, folder, "With file");
+
+            Assert.False(new Methods()._GenerateHtmlForEmail(out string html, msg, entry, Path.Combine(msg, "temp"), true));
+        }
+
         [Fact]
         public void Append_AddsTheAttachmentPagesAfterAnItem()
         {

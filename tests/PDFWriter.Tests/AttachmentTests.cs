@@ -31,6 +31,21 @@ namespace PDFWriter.Tests
             Assert.Equal(Data, embedded["data.bin"]);
         }
 
+        [Fact]
+        public void Pin_MailFileThatCannotBeRead_ReportsFailureAndWritesNoPdf()
+        {
+            string destination = TestSupport.NewFolder();
+            string eml = Path.Combine(TestSupport.NewFolder(), "damaged.eml");
+            System.IO.File.WriteAllBytes(eml, new byte[0]);
+            var mail = new Mail { m_strEMLFilePath = eml, Subject = "Damaged", Attachments = new ArrayList { File("notes.txt", Notes) } };
+            var host = new TestHost(destination);
+
+            Assert.False(host.Writer.AddItem(null, TestSupport.ItemParams(mail, destination, "Damaged", new PDFSettings2 { SaveAttachOnPin = true })));
+
+            Assert.Empty(host.Successes);
+            Assert.Empty(Directory.GetFiles(destination, "*.pdf"));
+        }
+
         [Theory]
         [InlineData(".eml")]
         [InlineData(".msg")]

@@ -52,6 +52,44 @@ namespace PDFWriter.Tests
         }
 
         [Fact]
+        public void NRecoMode_TakesPageSettingsInLowerCase()
+        {
+            string destination = TestSupport.NewFolder();
+            var host = new TestHost(destination);
+            Methods.pDFWriteMode = Methods.PDFWriteMode.PDFWriteWithNReco;
+            var settings = new PDFSettings2 { Paper_Size = "letter", Paper_Orientation = "landscape" };
+            host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "Letter task" }, destination, "letter", settings));
+
+            string pdf = Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/');
+            Assert.Contains("792 x 612", TestSupport.Run("pdfinfo", "\"" + pdf + "\""));
+        }
+
+        [Fact]
+        public void HtmlFileToPdf_RendersTheFileAndReportsAFailedWrite()
+        {
+            // No host call converts an HTML file, so the conversion is called directly.
+            string folder = TestSupport.NewFolder();
+            string html = Path.Combine(folder, "page.html");
+            File.WriteAllText(html, "<p>Text from the file.</p>");
+            var entry = TestSupport.ItemParams(new TaskItem(), folder, "page");
+
+            Assert.True(new Methods().HTMLToPDFConvert(html, entry, out string pdf));
+            Assert.Contains("Text from the file.", TestSupport.PdfText(pdf));
+
+            File.WriteAllText(html, "<p>Text from the file.</p>");
+            entry.TempStorageFolderPath = Path.Combine(folder, "missing");
+            Assert.False(new Methods().HTMLToPDFConvert(html, entry, out pdf));
+        }
+
+        [Fact]
+        public void TextFromHtml_KeepsTheTextBetweenTwoScriptOrStyleBlocks()
+        {
+            string text = new Methods().GetTextFromHTMLScript("<style>p {}</style>First<script>a()</script>Second<style>b {}</style>Third<script>c()</script>");
+
+            Assert.Equal("FirstSecondThird", text);
+        }
+
+        [Fact]
         public void AddFolderItems_ReportsOneEventPerEntry()
         {
             string destination = TestSupport.NewFolder();

@@ -112,6 +112,58 @@ namespace PDFWriter.Tests
         }
 
         [Fact]
+        public void DiskFullNotContinued_ReportsFailureAndNoSavedFile()
+        {
+            string destination = TestSupport.NewFolder();
+            string eml = TestSupport.WriteEml(TestSupport.NewFolder(), "Stopped", "mo@example.org", "Body.");
+            var host = new TestHost(destination);
+            host.Writer.DiskFullContinue = false;
+
+            Assert.False(host.Writer.AddItem(null, TestSupport.MailParams(eml, destination, "Stopped")));
+
+            Assert.Empty(host.Successes);
+            Assert.Single(host.Failures);
+            Assert.Empty(Directory.GetFiles(destination, "*.pdf", SearchOption.AllDirectories));
+            // The same for the mail-file conversion, which no host call reaches.
+            CreateParams entry = TestSupport.MailParams(eml, destination, "Stopped", new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Portrait", MIMEView = true });
+            Assert.False(new Methods().convertToPDF(eml, entry, out string saved, false));
+            Assert.Null(saved);
+        }
+
+        [Fact]
+        public void Watermark_IsDrawnOnTheMailPdf()
+        {
+            string destination = TestSupport.NewFolder();
+            string image = Path.Combine(TestSupport.NewFolder(), "mark.png");
+            File.WriteAllBytes(image, AppendTests.Png);
+            CreateParams entry = TestSupport.MailParams(TestSupport.WriteEml(TestSupport.NewFolder(), "Marked", "pat@example.org", "Marked body."), destination, "Marked");
+            entry.watermarkDetails = new WatermarkDetails { ImagePath = image, imageOpacity = 0.5f, position = Position.MiddleCenter };
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, entry);
+
+            string pdf = Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/');
+            Assert.Equal(Path.Combine(destination, "Marked.pdf"), pdf);
+            Assert.Contains("Marked body.", TestSupport.PdfText(pdf));
+            Assert.Contains("image", TestSupport.Run("pdfimages", "-list \"" + pdf + "\""));
+        }
+
+        [Fact]
+        public void Watermark_ReplacesAnExistingDestinationFile()
+        {
+            // No host call writes a watermark over an existing file, so AddWatermark is called directly.
+            string folder = TestSupport.NewFolder();
+            string source = Path.Combine(folder, "source.pdf"), destination = Path.Combine(folder, "destination.pdf"), image = Path.Combine(folder, "mark.png");
+            File.WriteAllBytes(source, TestSupport.OnePagePdf("Fresh page"));
+            File.WriteAllText(destination, "Earlier content");
+            File.WriteAllBytes(image, AppendTests.Png);
+
+            Assert.True(new Methods().AddWatermark(new WatermarkDetails { sourcePath = source, destinationPath = destination, ImagePath = image, imageOpacity = 1 }));
+
+            Assert.StartsWith("%PDF", File.ReadAllText(destination));
+        }
+
+        [Fact]
         public void AddItem_MailWithoutFileName_IsSavedAsNoSubject()
         {
             string destination = TestSupport.NewFolder();

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using TORTEZA.SysMessagingItems;
+using TORTEZA.Writer;
 using TORTEZA.Writer.SysWriterCommon;
 using Xunit;
 
@@ -32,6 +33,29 @@ namespace PDFWriter.Tests
             Assert.Contains("Message-Id:", headerPage, StringComparison.OrdinalIgnoreCase);
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void MimeView_ShowsHeaderMarkupAsText(bool fromFile)
+        {
+            // From the mail file's raw headers, or from the stored header when there is no file.
+            string destination = TestSupport.NewFolder();
+            string eml = TestSupport.WriteEml(TestSupport.NewFolder(), "Markup", "ivy@example.org", "Body.");
+            const string note = "X-Note: </xmp><h1>Shouted</h1>";
+            File.WriteAllText(eml, note + "\r\n" + File.ReadAllText(eml));
+            CreateParams entry = TestSupport.MailParams(eml, destination, "Markup", new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Portrait", MIMEView = true });
+            if (!fromFile)
+            {
+                ((Mail)entry.objGenericMsgItem).TransportMessageHeader = "From: ivy@example.org\r\nSubject: Markup\r\n" + note + "\r\n";
+                ((Mail)entry.objGenericMsgItem).m_strEMLFilePath = null;
+            }
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, entry);
+
+            Assert.Contains(note, TestSupport.PdfText(Assert.Single(host.Successes).SavedFilePath));
+        }
+
         [Fact]
         public void Bates_NumbersEveryPageInSequenceAndAcrossPdfs()
         {
@@ -47,6 +71,21 @@ namespace PDFWriter.Tests
             for (int page = 0; page < first.Length; page++)
                 Assert.Contains("ABC-" + (7 + page).ToString("0000") + "-X", first[page]);
             Assert.Contains("ABC-" + (7 + first.Length).ToString("0000") + "-X", TestSupport.PdfText(host.Successes[1].SavedFilePath));
+        }
+
+        [Fact]
+        public void Bates_WithAFileNumber_KeepsThePageNumber()
+        {
+            string destination = TestSupport.NewFolder();
+            var bates = new PdfBatesNumber { BatesStartNo = "1", IncrementedBy = "1", BatesNoOfDigit = "3", BatesStartNoForFile = "7", BatesNoOfDigitForFile = "2",
+                PrefixTextForFile = "F", TextSeperator = "-", PrefixText = "P", _FontType = "helvetica", FontSize = "10", _BatesNumberPosition = Position.bottomRight };
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, TestSupport.ItemParams(LongTask("Filed", 90), destination, "filed", BatesSettings(bates)));
+
+            string[] pages = TestSupport.PdfText(Assert.Single(host.Successes).SavedFilePath).Split('\f');
+            Assert.Contains("F07-P001", pages[0]);
+            Assert.Contains("F07-P002", pages[1]);
         }
 
         [Fact]
