@@ -36,32 +36,21 @@ namespace PDFWriter.Tests
             Assert.Contains(body, text);
         }
 
-        [Fact]
-        public void NRecoMode_RendersTheItemAndHonoursLandscape()
+        [Theory]
+        [InlineData("A4", "Landscape", "842 x 595")]
+        [InlineData("letter", "landscape", "792 x 612")]
+        public void NRecoMode_RendersTheItemAndHonoursLandscape(string paperSize, string orientation, string points)
         {
             string destination = TestSupport.NewFolder();
             var host = new TestHost(destination);
             Methods.pDFWriteMode = Methods.PDFWriteMode.PDFWriteWithNReco;
-            var settings = new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Landscape" };
+            var settings = new PDFSettings2 { Paper_Size = paperSize, Paper_Orientation = orientation };
             host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "Wide task", HTMLBody = "<p>Wide body.</p>" }, destination, "wide", settings));
 
             string pdf = Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/');
             Assert.Contains("Wide body.", TestSupport.PdfText(pdf));
             string pageSize = TestSupport.Run("pdfinfo", "\"" + pdf + "\"").Split('\n').First(l => l.StartsWith("Page size:"));
-            Assert.Contains("842 x 595", pageSize);
-        }
-
-        [Fact]
-        public void NRecoMode_TakesPageSettingsInLowerCase()
-        {
-            string destination = TestSupport.NewFolder();
-            var host = new TestHost(destination);
-            Methods.pDFWriteMode = Methods.PDFWriteMode.PDFWriteWithNReco;
-            var settings = new PDFSettings2 { Paper_Size = "letter", Paper_Orientation = "landscape" };
-            host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "Letter task" }, destination, "letter", settings));
-
-            string pdf = Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/');
-            Assert.Contains("792 x 612", TestSupport.Run("pdfinfo", "\"" + pdf + "\""));
+            Assert.Contains(points, pageSize);
         }
 
         [Fact]
