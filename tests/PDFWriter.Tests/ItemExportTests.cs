@@ -36,19 +36,46 @@ namespace PDFWriter.Tests
             Assert.Contains(body, text);
         }
 
-        [Fact]
-        public void NRecoMode_RendersTheItemAndHonoursLandscape()
+        [Theory]
+        [InlineData("A4", "Landscape", "842 x 595")]
+        [InlineData("letter", "landscape", "792 x 612")]
+        public void NRecoMode_RendersTheItemAndHonoursLandscape(string paperSize, string orientation, string points)
         {
             string destination = TestSupport.NewFolder();
             var host = new TestHost(destination);
             Methods.pDFWriteMode = Methods.PDFWriteMode.PDFWriteWithNReco;
-            var settings = new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Landscape" };
+            var settings = new PDFSettings2 { Paper_Size = paperSize, Paper_Orientation = orientation };
             host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "Wide task", HTMLBody = "<p>Wide body.</p>" }, destination, "wide", settings));
 
             string pdf = Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/');
             Assert.Contains("Wide body.", TestSupport.PdfText(pdf));
             string pageSize = TestSupport.Run("pdfinfo", "\"" + pdf + "\"").Split('\n').First(l => l.StartsWith("Page size:"));
-            Assert.Contains("842 x 595", pageSize);
+            Assert.Contains(points, pageSize);
+        }
+
+        [Fact]
+        public void HtmlFileToPdf_RendersTheFileAndReportsAFailedWrite()
+        {
+            // No host call converts an HTML file, so the conversion is called directly.
+            string folder = TestSupport.NewFolder();
+            string html = Path.Combine(folder, "page.html");
+            File.WriteAllText(html, "<p>Text from the file.</p>");
+            var entry = TestSupport.ItemParams(new TaskItem(), folder, "page");
+
+            Assert.True(new Methods().HTMLToPDFConvert(html, entry, out string pdf));
+            Assert.Contains("Text from the file.", TestSupport.PdfText(pdf));
+
+            File.WriteAllText(html, "<p>Text from the file.</p>");
+            entry.TempStorageFolderPath = Path.Combine(folder, "missing");
+            Assert.False(new Methods().HTMLToPDFConvert(html, entry, out pdf));
+        }
+
+        [Fact]
+        public void TextFromHtml_KeepsTheTextBetweenTwoScriptOrStyleBlocks()
+        {
+            string text = new Methods().GetTextFromHTMLScript("<style>p {}</style>First<script>a()</script>Second<style>b {}</style>Third<script>c()</script>");
+
+            Assert.Equal("FirstSecondThird", text);
         }
 
         [Fact]
