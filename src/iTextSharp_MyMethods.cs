@@ -51,12 +51,14 @@ namespace PDFWriter
                         converter.MsgAsUnicode = true;
                         converter.MsgToEml(emlFile, emlPath);
                         converter = null;
-                        _GenerateHtmlForEmail_newdemo(out htmlContent, emlPath, objWriterParam, tempFolder, p_MailBee);
+                        bRes = _GenerateHtmlForEmail_newdemo(out htmlContent, emlPath, objWriterParam, tempFolder, p_MailBee);
                         emlPath = null;
-                        return true;
+                        return bRes;
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        MessageClass.ObjLogger.Error("Methods->_GenerateHtmlForEmail_newdemo :: ", ex);
+                        return false;
                     }
 
                 }
@@ -76,7 +78,7 @@ namespace PDFWriter
                 var to = mailmsg.To;
                 int itemCount = to.Count;
                 sb.Append("<tr><td style = 'vertical-align:top;'><b>To:</b> </td>");
-                sb.Append("<td>" + to.ToString() + "</td>");
+                sb.Append("<td>" + _FormatHtmlTag(to.ToString()) + "</td>");
                 sb.Append("</tr>");
                 sb.Append("<br>");
 
@@ -90,7 +92,7 @@ namespace PDFWriter
                     CCRecp = CCRecp.Replace(';', ',').TrimEnd(',');
                 }
                 sb.Append("<tr><td style = 'vertical-align:top;'><b>Cc:</b> </td>");
-                sb.Append("<td>" + CCRecp.ToString() + "</td>");
+                sb.Append("<td>" + _FormatHtmlTag(CCRecp.ToString()) + "</td>");
                 sb.Append("</tr>");
                 sb.Append("<br>");
 
@@ -102,7 +104,7 @@ namespace PDFWriter
                     BCCRecp = BCCRecp.TrimEnd(',');
                     itemCount = to.Count;
                     sb.Append("<tr><td style = 'vertical-align:top;'><b>Bcc:</b> </td>");
-                    sb.Append("<td>" + BCCRecp.ToString() + "</td>");
+                    sb.Append("<td>" + _FormatHtmlTag(BCCRecp.ToString()) + "</td>");
                     sb.Append("</tr>");
                     sb.Append("<br>");
                 }
@@ -111,6 +113,7 @@ namespace PDFWriter
                 sb.Append("<br>");
 
                 AttachmentCollection attachColl = mailmsg.Attachments;
+                string mailAttachPath = null;
                 itemCount = attachColl.Count;
                 if (itemCount > 0)
                 {
@@ -157,6 +160,8 @@ namespace PDFWriter
                             extractedFileName = GetAttachmentFileName(extractedFileName);
                             string attachpath = string.Format("{0}\\{1}", tempFolder, extractedFileName);
                             attach.Save(attachpath, true);
+                            if (mailAttachPath == null && Regex.IsMatch(attachpath, @"\.(eml|msg)$", RegexOptions.IgnoreCase))
+                                mailAttachPath = attachpath;
                             if (counter == itemCount - 1)
                                 lblAttach.Append("<font color='blue'><u>" + extractedFileName + "</u></font>");
                             else
@@ -193,8 +198,8 @@ namespace PDFWriter
                 if (HTMLToPDFromHtmlString(strBody, objWriterParam, out strFile))
                     f_objFilesLst.Add(strFile);
 
-                if (attachColl.Count > 0)
-                    _GenerateHtmlForEmail_newdemo(out strHtmlConvertedFile, objWriterParam.TempStorageFolderPath + "\\" + attachColl[0].Filename, objWriterParam, objWriterParam.TempStorageFolderPath, true);
+                if (mailAttachPath != null)
+                    _GenerateHtmlForEmail_newdemo(out strHtmlConvertedFile, mailAttachPath, objWriterParam, objWriterParam.TempStorageFolderPath, true);
             }
             catch (Exception e)
             {
@@ -408,7 +413,7 @@ namespace PDFWriter
                         switch (objWriterPara.pdfPageDetails.Paper_Size.ToLower())
                         {
                             case "letter":
-                                pSetup.PaperSize = Aspose.Cells.PaperSizeType.PaperLetterTransverse;
+                                pSetup.PaperSize = Aspose.Cells.PaperSizeType.PaperLetter;
                                 break;
                             case "a4":
                                 pSetup.PaperSize = Aspose.Cells.PaperSizeType.PaperA4;

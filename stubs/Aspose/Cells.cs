@@ -17,7 +17,7 @@ namespace Aspose.Cells
     {
         PaperA4,
         PaperA3,
-        PaperLetterTransverse
+        PaperLetter
     }
 
     public class PageSetup
