@@ -106,6 +106,10 @@ namespace PDFWriter
                 }
                 catch (Exception ex)
                 {
+                    // A merge that did not close is not kept, and the source PDFs are not deleted.
+                    stream.Close();
+                    File.Delete(DestinationFilePath);
+                    throw;
                 }
 
 
@@ -219,7 +223,7 @@ namespace PDFWriter
                                         {
                                             if (info[i].Name.Equals(attachedFile))
                                             {
-                                                attachedFile = attachedFile + +i;
+                                                attachedFile = Path.GetFileNameWithoutExtension(attachedFile) + i + Path.GetExtension(attachedFile);
                                             }
                                         }
 
@@ -609,7 +613,7 @@ namespace PDFWriter
                             temp = temp.Replace("cid:" + at.ContentId, path);
                         }
                         // embedded images
-                        else if (string.Compare(at.ContentType.Name, 0, "image/", 0, "image/".Length, true) == 0)
+                        else if (string.Compare(at.ContentType.MediaType, 0, "image/", 0, "image/".Length, true) == 0)
                         {
                             temp += string.Format("<hr><img src=\"{0}\">", path);
                         }

@@ -32,13 +32,17 @@ namespace Aspose.Email
 
     public class ContentType
     {
-        internal ContentType(string p_strName)
+        internal ContentType(string p_strName, string p_strMediaType)
         {
             Name = p_strName;
+            MediaType = p_strMediaType;
         }
 
-        // The media type ("image/png"): callers compare it with "image/".
+        // The name parameter (the attachment's file name).
         public string Name { get; private set; }
+
+        // The media type ("image/png").
+        public string MediaType { get; private set; }
     }
 
     public class Attachment
@@ -49,7 +53,7 @@ namespace Aspose.Email
         {
             Name = p_strName;
             ContentId = p_strContentId;
-            ContentType = new ContentType(p_strMediaType ?? "application/octet-stream");
+            ContentType = new ContentType(p_strName, p_strMediaType ?? "application/octet-stream");
             m_bData = p_bData ?? new byte[0];
         }
 
