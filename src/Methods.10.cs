@@ -97,14 +97,15 @@ namespace PDFWriter
                         }
 
                         // The base name is cut to 100 characters before invalid characters are
-                        // removed. Two attachments whose names share the first 100 characters get
-                        // the same output PDF path, and the later one overwrites the earlier.
+                        // removed. Attachments whose base names match (e.g. "a.txt" and "a.png")
+                        // share an output PDF path; one that is taken already gives a numbered
+                        // path below, so no conversion overwrites another file.
                         var fileWitoutExt = Path.GetFileNameWithoutExtension(name);
                         if (fileWitoutExt.Length > 100)
                             fileWitoutExt = fileWitoutExt.Substring(0, 100);
                         fileWitoutExt = RemoveInvalidCharsFromFileName(fileWitoutExt);
 
-                        Ext = Path.GetExtension(name);
+                        Ext = Path.GetExtension(name).ToLower();
                         // Nested mails are rendered as HTML and then as PDF, and the source file
                         // is deleted. Execution still falls through to ConvertAttachments below
                         // with the same name, so that call has to cope with a file that may no
@@ -126,6 +127,8 @@ namespace PDFWriter
                         }
 
                         var varstrCPPDFName1 = strMainDir + fileWitoutExt + MessageClass.FileExtension;
+                        if (Ext != ".pdf" && File.Exists(varstrCPPDFName1))
+                            varstrCPPDFName1 = CreateNewFileIsFileExistAlready(varstrCPPDFName1);
 
                         // Only one attachment at a time converts through Office inside this lock.
                         // The kill below targets the process tied to objOffice, and running
@@ -135,10 +138,8 @@ namespace PDFWriter
                         {
                             ManualResetEvent oSignalEvent = new ManualResetEvent(false);
                             ManualResetEvent oThreadStartedEvent = new ManualResetEvent(false);
-                            // These extensions are compared case-sensitively, so ".DOCX" skips the
-                            // worker thread and the timeout and converts inline in the else
-                            // branch. The switch below lowercases Ext, but it is only reached from
-                            // this branch.
+                            // Ext is lower case, so ".DOCX" takes the worker thread and the
+                            // timeout as ".docx" does.
                             if (Ext == ".docx" || Ext == ".doc"
                                 || Ext == ".xlsx" || Ext == ".xls"
                                 || Ext == ".ppt" || Ext == ".pptx" || Ext == ".accdb" || Ext == ".mdb")//Office files
@@ -399,7 +400,7 @@ namespace PDFWriter
                     byte[] bytAttch = GetAttachmentBytes(attachmant, p_TempStorageFolderPath);
 
                     // The stream opens before the null check, so a null payload still leaves a
-                    // zero-length file. embed_content_loading is then called on that empty file.
+                    // zero-length file, which is then read below as the container.
                     FileStream fs = new FileStream(strfilepath, FileMode.Create, FileAccess.Write, FileShare.None);
 
                     if (bytAttch != null)
@@ -415,6 +416,8 @@ namespace PDFWriter
                         }
                         catch (Exception)
                         {
+                            fs.Close();
+                            throw;
                         }
                         fs = null;
                     }
@@ -433,7 +436,15 @@ namespace PDFWriter
                     // A value of 1 makes the callee append the container file itself to
                     // p_strAttachs after its children. The container is therefore converted last,
                     // after its attachments.
-                    embed_content_loading(strfilepath, null, p_TempStorageFolderPath, null, ref p_strAttachs, 1);
+                    // A mail file (.eml) is read by GetEmlAttachments; embed_content_loading reads
+                    // only message files (.msg).
+                    if (attachmant.Extension.ToLower() == ".msg")
+                        embed_content_loading(strfilepath, null, p_TempStorageFolderPath, null, ref p_strAttachs, 1);
+                    else
+                    {
+                        GetEmlAttachments(strfilepath, null, p_TempStorageFolderPath, true, ref p_strAttachs);
+                        p_strAttachs.Add(strfilepath);
+                    }
                 }
                 else
                 {
@@ -464,6 +475,7 @@ namespace PDFWriter
                         }
                         else
                         {
+                            fs.Close();
                             fs = null;
                         }
                     }

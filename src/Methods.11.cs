@@ -65,7 +65,7 @@ namespace PDFWriter
                 // folder path.
                 f_strFolderPath = p_objParams.TempStorageFolderPath + Path.DirectorySeparatorChar;
                 {
-                    if (p_objParams.objGenericMsgItem.Attachments != null)
+                    if (p_objParams.objGenericMsgItem != null && p_objParams.objGenericMsgItem.Attachments != null)
                     {
                         // This fills orginator_attachments_collecs, which
                         // AttachUnappendableItemToPdf later reads to find the bookmark for each
@@ -109,7 +109,7 @@ namespace PDFWriter
                                 if (intOutputFileName.Length > 100)
                                     intOutputFileName = intOutputFileName.Substring(0, 100); // - Inc.29-08-2011
                                 intOutputFileName = RemoveInvalidCharsFromFileName(intOutputFileName);
-                                f_strExt = System.IO.Path.GetExtension(name);
+                                f_strExt = System.IO.Path.GetExtension(name).ToLower();
                                 //for incorrect EML/MSG FILE.....
                                 if (f_strExt.EndsWith(".eml", StringComparison.OrdinalIgnoreCase)
                                     || f_strExt.EndsWith(".msg", StringComparison.OrdinalIgnoreCase))
@@ -146,9 +146,12 @@ namespace PDFWriter
                                 }
 
                                 // The converted PDF takes the attachment's cleaned base name
-                                // inside the temp folder. Two attachments with the same base name
-                                // map to the same output path.
+                                // inside the temp folder. A PDF attachment is its own output; for
+                                // any other, a path taken already (same base name) gives a
+                                // numbered one, so no conversion overwrites another file.
                                 string f_strConvertedPdfName = f_strFolderPath + intOutputFileName + MessageClass.FileExtension;
+                                if (f_strExt != ".pdf" && File.Exists(f_strConvertedPdfName))
+                                    f_strConvertedPdfName = CreateNewFileIsFileExistAlready(f_strConvertedPdfName);
                                 // Every Office conversion runs inside this lock, so only one
                                 // conversion holding officeLocker_mail runs at a time. Killing
                                 // Office processes further down therefore only affects this
@@ -303,9 +306,8 @@ namespace PDFWriter
                                                     // last PID in the list.
                                                     isForcefulTimeout = get_and_killProcessID(f_objOffice);
                                                     {
-                                                        // The extension is lowered here to pick the matching
-                                                        // Close call. The checks above compare the extension
-                                                        // exactly as it was written.
+                                                        // The extension is already lower case; the checks above
+                                                        // compare it the same way.
                                                         string f_strextlower = f_strExt.ToLower();
                                                         switch (f_strextlower)
                                                         {

@@ -62,10 +62,10 @@ namespace PDFWriter
                         {
                             if (objParams.pdfPageDetails.createFolderforAttach)
                             {
-                                // The folder takes the name a fresh PDF of this message would get,
-                                // minus ".pdf", so a message whose PDF name is already taken gets
-                                // its own suffixed folder instead of sharing one.
-                                attach_paths = GetNewFilePathIfFileAlreadyExists(objParams.DestinationFolderPath.TrimEnd('\\') + "\\" + objParams.DestinationFileNameWithoutExtension + ".pdf", false);
+                                // The folder takes the name a fresh PDF of this message would get
+                                // (without the "EMAIL" marker), minus ".pdf", so a message whose PDF
+                                // name is already taken gets its own suffixed folder instead of sharing one.
+                                attach_paths = GetNewFilePathIfFileAlreadyExists(objParams.DestinationFolderPath.TrimEnd('\\') + "\\" + Destination_File_Name + ".pdf", false);
                                 // Strips the four characters of ".pdf", so "Report.pdf" becomes
                                 // the folder "Report".
                                 attach_paths = attach_paths.Substring(0, attach_paths.Length - 4);
@@ -95,7 +95,8 @@ namespace PDFWriter
                         }
                         catch
                         {
-
+                            // Without a folder no attachment is written; the catch below logs it.
+                            throw;
                         }
 
                         if (objParams.objGenericMsgItem.Attachments.Count > 0)
@@ -172,10 +173,9 @@ namespace PDFWriter
                                         attachment.Extension = ".eml";
                                     }
                                     attachment.Extension = ReplaceDirectorySeparators(attachment.Extension);
-                                    // This check is case-sensitive, while the one inside the lock
-                                    // is not; the second only adds the extension when neither
-                                    // matched.
-                                    if (!FinalPath.EndsWith(attachment.Extension))
+                                    // Letter case is ignored here and in the check inside the lock,
+                                    // so "A.PDF" does not get ".pdf" added.
+                                    if (!FinalPath.EndsWith(attachment.Extension, StringComparison.OrdinalIgnoreCase))
                                     {
                                         FinalPath = FinalPath + attachment.Extension;
                                     }
@@ -199,22 +199,23 @@ namespace PDFWriter
                                         // content is fetched through the temp folder.
                                         if (attachment.AsArray != null)
                                         {
-
+                                            FileStream fileStream = null;
                                             try
                                             {
-                                                var fileStream = new FileStream(FinalPath, FileMode.Create, FileAccess.Write, FileShare.None);
+                                                fileStream = new FileStream(FinalPath, FileMode.Create, FileAccess.Write, FileShare.None);
                                                 if (attachment.AsArray != null)
                                                     fileStream.Write(attachment.AsArray, 0, attachment.AsArray.Length);
-                                                // FinalPath is cleared before Close, so the catch
-                                                // below sees null if closing fails and the retry
-                                                // gets no usable path.
-                                                FinalPath = null;
+                                                // FinalPath is cleared only after Close, so the catch
+                                                // below still has it for the retry if closing fails.
                                                 fileStream.Close();
+                                                FinalPath = null;
                                                 fileStream.Dispose();
                                                 fileStream = null;
                                             }
                                             catch (Exception)
                                             {
+                                                if (fileStream != null)
+                                                    fileStream.Dispose();
                                                 MessageClass.ObjLogger.Error("PROBLEM WHILE WRITING AS ARRAY START");
                                                 string temp_var = FinalPath;
                                                 FinalPath = null;
@@ -229,9 +230,10 @@ namespace PDFWriter
                                         else
                                         {
                                             byte[] arrTemp = GetAttachmentBytes(attachment, objParams.TempStorageFolderPath);
+                                            FileStream fileStream = null;
                                             try
                                             {
-                                                var fileStream = new FileStream(FinalPath, FileMode.Create, FileAccess.Write, FileShare.None);
+                                                fileStream = new FileStream(FinalPath, FileMode.Create, FileAccess.Write, FileShare.None);
                                                 if (arrTemp != null)
                                                     fileStream.Write(arrTemp, 0, arrTemp.Length);
                                                 fileStream.Close();
@@ -242,6 +244,8 @@ namespace PDFWriter
                                             }
                                             catch (Exception)
                                             {
+                                                if (fileStream != null)
+                                                    fileStream.Dispose();
                                                 MessageClass.ObjLogger.Error("PROBLEM WHILE WRITING GETBYTES");
                                                 string temp_var = FinalPath;
                                                 FinalPath = null;
@@ -792,7 +796,10 @@ namespace PDFWriter
                         }
 
                         AttachList.Add(orginator_output_file);
-                        embed_content_loading(orginator_output_file, null, p_objParams.TempStorageFolderPath, null, ref AttachList, 0);
+                        if (f_objAttach.Extension.ToLower() == ".eml")
+                            GetEmlAttachments(orginator_output_file, p_objParams, p_objParams.TempStorageFolderPath, true, ref AttachList);
+                        else
+                            embed_content_loading(orginator_output_file, null, p_objParams.TempStorageFolderPath, null, ref AttachList, 0);
                     }
                     else
                     {
@@ -819,6 +826,7 @@ namespace PDFWriter
                             }
                             else
                             {
+                                fileStream.Close();
                                 fileStream = null;
                             }
                         }
