@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using TORTEZA.Writer;
 using TORTEZA.Writer.SysWriterCommon;
 using Xunit;
 
@@ -51,6 +52,23 @@ namespace PDFWriter.Tests
             Assert.Equal(new[] { "archive.zip", "empty.txt" }, TestSupport.EmbeddedFiles(pdf).Keys.OrderBy(k => k));
         }
     
+        [Fact]
+        public void Append_KeepsEachAttachmentOfAnEmbeddedMailWhenTwoShareABaseName()
+        {
+            string destination = TestSupport.NewFolder();
+            string folder = TestSupport.NewFolder();
+            string inner = TestSupport.WriteEml(folder, "Minutes", "frank@example.org", "Inner body.", ("minutes.txt", Encoding.UTF8.GetBytes("Minutes text")), ("minutes.png", Png));
+            CreateParams entry = TestSupport.MailParams(TestSupport.WriteEml(folder, "Forward", "gina@example.org", "Outer body."), destination, "Forward", new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Portrait", SaveAttachAsAppend = true });
+            entry.objGenericMsgItem.Attachments = new System.Collections.ArrayList { new TORTEZA.SysMessagingItems.Attachment { FileName = "Minutes.eml", Extension = ".eml", IsEmbeded = true, EmbeddedMessage = new TORTEZA.SysMessagingItems.Mail { m_strEMLFilePath = inner } } };
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, entry);
+
+            string pdf = Assert.Single(host.Successes).SavedFilePath;
+            Assert.Contains("Minutes text", TestSupport.PdfText(pdf));
+            Assert.Contains("image", TestSupport.Run("pdfimages", "-list \"" + pdf.Replace('\\', '/') + "\""));
+        }
+
         [Fact]
         public void Append_AddsTheAttachmentPagesAfterAnItem()
         {

@@ -81,5 +81,23 @@ namespace PDFWriter.Tests
             Assert.Contains("Scanned page text", TestSupport.PdfText(pdf));
             Assert.Equal(Data, TestSupport.EmbeddedFiles(pdf)["data.bin"]);
         }
+
+        [Fact]
+        public void OnDisk_AnExcludedMailGoesIntoThePdfWithEachOfItsAttachments()
+        {
+            string destination = TestSupport.NewFolder();
+            string folder = TestSupport.NewFolder();
+            string inner = TestSupport.WriteEml(folder, "Minutes", "frank@example.org", "Inner body.", ("minutes.txt", Encoding.UTF8.GetBytes("Minutes text")), ("minutes.pdf", TestSupport.OnePagePdf("Scanned minutes")));
+            string eml = TestSupport.WriteEml(folder, "Forward", "gina@example.org", "Outer body.", ("forwarded.eml", System.IO.File.ReadAllBytes(inner)));
+            var entry = TestSupport.MailParams(eml, destination, "Forward", new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Portrait", SaveAttachAsOnDisk = true, SaveAttachNamingCon = "File Name" });
+            entry.AttachmentExtensionExcludeList = new System.Collections.Generic.List<string> { ".eml" };
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, entry);
+
+            string text = TestSupport.PdfText(Assert.Single(host.Successes).SavedFilePath);
+            foreach (string part in new[] { "Inner body.", "Minutes text", "Scanned minutes" })
+                Assert.Contains(part, text);
+        }
     }
 }

@@ -84,6 +84,41 @@ namespace PDFWriter.Tests
         }
 
         [Fact]
+        public void GenerateHtml_EscapesTheRecipientsAndRendersAnAttachedMail()
+        {
+            string folder = TestSupport.NewFolder();
+            string inner = TestSupport.WriteEml(folder, "Inner mail", "frank@example.org", "Inner body.");
+            string eml = TestSupport.WriteEml(folder, "Names", "amy@example.org", "Outer body.", ("forwarded.eml", File.ReadAllBytes(inner)));
+            var message = MimeKit.MimeMessage.Load(eml);
+            message.To.Clear();
+            message.To.Add(new MimeKit.MailboxAddress("Reader", "reader@example.org"));
+            message.Cc.Add(new MimeKit.MailboxAddress("Copy", "copy@example.org"));
+            message.WriteTo(eml);
+            CreateParams entry = TestSupport.MailParams(eml, TestSupport.NewFolder(), "Names");
+            ((Mail)entry.objGenericMsgItem).BCC = "Audit <audit@example.org>";
+
+            new Methods()._GenerateHtmlForEmail_newdemo(out string html, eml, entry, TestSupport.NewFolder(), true);
+
+            foreach (string recipient in new[] { "Reader &lt;reader@example.org&gt;", "Copy &lt;copy@example.org&gt;", "Audit &lt;audit@example.org&gt;" })
+                Assert.Contains(recipient, html);
+            Assert.Contains(Directory.GetFiles(entry.TempStorageFolderPath, "*.pdf"), pdf => TestSupport.PdfText(pdf).Contains("Inner body."));
+        }
+
+        [Fact]
+        public void MsgToHtml_ShowsAnImageAttachmentWithoutContentId()
+        {
+            string folder = TestSupport.NewFolder();
+            var mail = new Mail { m_strEMLFilePath = TestSupport.WriteEml(folder, "Photo", "amy@example.org", "See the picture.", ("pic.png", new byte[] { 1, 2, 3 })) };
+            string msg = Path.Combine(folder, "photo.msg");
+            new TORTEZA.MessagingHelper.MailManipulator().convertEmailItemToMsg(ref mail, msg, folder);
+            string temp = TestSupport.NewFolder();
+
+            Assert.True(new Methods().MSG_to_HTML(out string html, msg, TestSupport.ItemParams(mail, TestSupport.NewFolder(), "Photo"), temp));
+
+            Assert.Contains("<img src=\"" + temp + "\\pic.png\">", html);
+        }
+
+        [Fact]
         public void AddItem_WithoutFileName_ReportsFailureAndWritesNothing()
         {
             string destination = TestSupport.NewFolder();
