@@ -84,11 +84,11 @@ namespace PDFWriter.Tests
         }
 
         [Fact]
-        public void GenerateHtml_EscapesTheRecipientsAndRendersAnAttachedMail()
+        public void GenerateHtml_OfAMailWithoutBody_EscapesTheRecipientsAndRendersTheAttachedMail()
         {
             string folder = TestSupport.NewFolder();
             string inner = TestSupport.WriteEml(folder, "Inner mail", "frank@example.org", "Inner body.");
-            string eml = TestSupport.WriteEml(folder, "Names", "amy@example.org", "Outer body.", ("forwarded.eml", File.ReadAllBytes(inner)));
+            string eml = TestSupport.WriteEml(folder, "Names", "amy@example.org", null, ("forwarded.eml", File.ReadAllBytes(inner)));
             var message = MimeKit.MimeMessage.Load(eml);
             message.To.Clear();
             message.To.Add(new MimeKit.MailboxAddress("Reader", "reader@example.org"));
