@@ -274,6 +274,8 @@ namespace PDFWriter
             }
             catch (Exception ex)
             {
+                // The merge did not finish, so every input is kept.
+                if (InFiles != null) removeFilePath.AddRange(InFiles);
                 // Code for Logging bad mail info
                 if (objWriterParam.objGenericMsgItem != null)
                 {
@@ -348,8 +350,8 @@ namespace PDFWriter
 
             try
             {
-                // Only inputs that did not fail are deleted. Errors while deleting are ignored so
-                // the merge result is not affected.
+                // Only inputs that did not fail are deleted, and none when the merge itself failed.
+                // Errors while deleting are ignored so the merge result is not affected.
                 foreach (var item in InFiles)
                 {
                     if (File.Exists(item) && !removeFilePath.Contains(item))
@@ -479,9 +481,10 @@ namespace PDFWriter
         public bool ConvertPPTtoPDF(string p_pptFilePath, string p_pdfFilePath)
         {
             bool result = false;
+            Microsoft.Office.Interop.PowerPoint.Application objPPT = null;
             try
             {
-                Microsoft.Office.Interop.PowerPoint.Application objPPT = new Microsoft.Office.Interop.PowerPoint.Application();
+                objPPT = new Microsoft.Office.Interop.PowerPoint.Application();
 
                 Presentation objPresentation = objPPT.Presentations.Open(p_pptFilePath, MsoTriState.msoTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
 
@@ -497,6 +500,15 @@ namespace PDFWriter
             }
             catch (Exception ex1)
             {
+            }
+            finally
+            {
+                // PowerPoint is quit whether or not the export worked, so no hidden instance stays.
+                if (objPPT != null)
+                {
+                    objPPT.Quit();
+                    objPPT = null;
+                }
             }
             return result;
 
@@ -617,7 +629,7 @@ namespace PDFWriter
                         {
                             // An unknown or missing paper name falls back to A4. The size is set
                             // before NewPage because it only affects the page that comes next.
-                            switch (objParams.pdfPageDetails.Paper_Size)
+                            switch (objParams.pdfPageDetails?.Paper_Size)
                             {
                                 case "A4": doc.SetPageSize(PageSize.A4); break;
                                 case "A3": doc.SetPageSize(PageSize.A3); break;
@@ -755,24 +767,25 @@ namespace PDFWriter
         public bool MergeFiles(String destinationFile, String[] sourceFiles, PDFSettings p_objPdfSettings)
         {
             bool result = true;
+            FileStream output = null;
             if (System.IO.File.Exists(destinationFile))
                 System.IO.File.Delete(destinationFile);
             String[] source = new String[2];
-            String[] sourceFilesnew = new String[2];
+            List<String> sourceFilesnew = new List<String>();
 
             for (int i = 0; i <= sourceFiles.Length - 1; i++)
             {
                 if (sourceFiles[i] != null)
                 {
                     if (sourceFiles[i].Trim() != "")
-                        sourceFilesnew[i] = sourceFiles[i].ToString();
+                        sourceFilesnew.Add(sourceFiles[i].ToString());
                 }
             }
 
             if (sourceFilesnew != null)
             {
-                source = new String[2];
-                for (int i = 0; i <= sourceFilesnew.Length - 1; i++)
+                source = new String[sourceFilesnew.Count];
+                for (int i = 0; i <= sourceFilesnew.Count - 1; i++)
                 {
                     source[i] = sourceFilesnew[i].ToString();
                 }
@@ -803,7 +816,8 @@ namespace PDFWriter
                 }
                 else
                     document = new Document(PageSize.A4);
-                PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(destinationFile, FileMode.Create));
+                output = new FileStream(destinationFile, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(document, output);
                 PdfDate date = new PdfDate(DateTime.Today);
                 document.Open();
 
@@ -818,7 +832,7 @@ namespace PDFWriter
                     while (i < n)
                     {
                         i++;
-                        switch (p_objPdfSettings.Paper_Size)
+                        switch (p_objPdfSettings?.Paper_Size)
                         {
                             case "A4": document.SetPageSize(PageSize.A4); break;
                             case "A3": document.SetPageSize(PageSize.A3); break;
@@ -832,9 +846,10 @@ namespace PDFWriter
                             case "Executive": document.SetPageSize(PageSize.Executive); break;
                             default: document.SetPageSize(PageSize.A4); break;
                         }
-                        // The margins are parsed on every page. A value that cannot be parsed
-                        // throws, and that makes the whole merge return false.
-                        document.SetMargins(Convert.ToSingle(p_objPdfSettings.Left_Margin), Convert.ToSingle(p_objPdfSettings.Right_Margin), Convert.ToSingle(p_objPdfSettings.Top_Margin), Convert.ToSingle(p_objPdfSettings.Bottom_Margin));
+                        // The margins are parsed on every page when settings are given. A value that
+                        // cannot be parsed throws, and that makes the whole merge return false.
+                        if (p_objPdfSettings != null)
+                            document.SetMargins(Convert.ToSingle(p_objPdfSettings.Left_Margin), Convert.ToSingle(p_objPdfSettings.Right_Margin), Convert.ToSingle(p_objPdfSettings.Top_Margin), Convert.ToSingle(p_objPdfSettings.Bottom_Margin));
                         document.NewPage();
                         PdfImportedPage importPage = writer.GetImportedPage(reader1, i);
                         int pageRotation = reader1.GetPageRotation(i);
@@ -869,6 +884,7 @@ namespace PDFWriter
             catch (Exception e2)
             {
                 result = false;
+                if (output != null) output.Close();
             }
             return result;
         }
@@ -884,13 +900,14 @@ namespace PDFWriter
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Merge(List<string> InFiles, String OutFile)
         {
+            FileStream stream = null;
+            PdfReader reader = null;
             try
             {
-                FileStream stream = new FileStream(OutFile, FileMode.OpenOrCreate);
+                stream = new FileStream(OutFile, FileMode.Create);
                 Document doc = new Document();
                 PdfCopy pdf = new PdfCopy(doc, stream);
                 doc.Open();
-                PdfReader reader = null;
                 PdfImportedPage page = null;
                 foreach (var item in InFiles)
                 {
@@ -933,6 +950,9 @@ namespace PDFWriter
             {
                 MessageClass.ObjLogger.Error(ex.Message);
                 MessageClass.ObjLogger.Error(ex.StackTrace);
+                // A failed merge still releases the open input and the output file.
+                if (reader != null) reader.Close();
+                if (stream != null) stream.Close();
             }
 
         }
@@ -954,9 +974,11 @@ namespace PDFWriter
             iTextSharp.text.Document doc = new iTextSharp.text.Document();
             bool result = false;
             PdfWriter writer = null;
+            FileStream stream = null;
             try
             {
-                writer = PdfWriter.GetInstance(doc, new FileStream(p_pdfFilePath, FileMode.Create));
+                stream = new FileStream(p_pdfFilePath, FileMode.Create);
+                writer = PdfWriter.GetInstance(doc, stream);
                 doc.Open();
 
                 iTextSharp.text.Image jpg = iTextSharp.text.Image.GetInstance(p_imageFilePath);
@@ -972,10 +994,20 @@ namespace PDFWriter
             {
                 // Closing the document writes out the PDF. This happens even when adding the image
                 // failed.
-                doc.Close();
-                if (writer != null)
+                try
                 {
-                    writer.Close();
+                    doc.Close();
+                    if (writer != null)
+                    {
+                        writer.Close();
+                    }
+                }
+                catch (Exception e2)
+                {
+                    // A document without a page cannot be written: false is returned and the
+                    // output file is released.
+                    result = false;
+                    if (stream != null) stream.Close();
                 }
             }
             return result;
@@ -988,10 +1020,12 @@ namespace PDFWriter
             iTextSharp.text.Document doc = null;
             bool result = false;
             PdfWriter writer = null;
+            FileStream stream = null;
             try
             {
                 doc = new iTextSharp.text.Document();
-                writer = PdfWriter.GetInstance(doc, new FileStream(p_pdfFilePath, FileMode.Create));
+                stream = new FileStream(p_pdfFilePath, FileMode.Create);
+                writer = PdfWriter.GetInstance(doc, stream);
                 doc.Open();
 
                 // The whole text goes into a single paragraph, and iTextSharp wraps it across
@@ -1004,12 +1038,22 @@ namespace PDFWriter
             }
             finally
             {
-                doc.Close();
-
-                if (writer != null)
+                try
                 {
-                    writer.Close();
-                    writer = null;
+                    doc.Close();
+
+                    if (writer != null)
+                    {
+                        writer.Close();
+                        writer = null;
+                    }
+                }
+                catch (Exception e2)
+                {
+                    // An empty text gives a document without a page, which cannot be written:
+                    // false is returned and the output file is released.
+                    result = false;
+                    if (stream != null) stream.Close();
                 }
             }
             return result;

@@ -15,6 +15,10 @@ namespace Microsoft.Office.Interop.PowerPoint
     public class Application
     {
         public Presentations Presentations { get; } = new Presentations();
+
+        public void Quit()
+        {
+        }
     }
 
     public class Presentations

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using TORTEZA.Writer;
 using TORTEZA.Writer.SysWriterCommon;
 using Xunit;
 
@@ -64,6 +66,63 @@ namespace PDFWriter.Tests
             string[] pages = TestSupport.PdfText(Assert.Single(host.Successes).SavedFilePath).Split('\f');
             Assert.Contains("Task body.", pages[0]);
             Assert.Contains("Task attachment text", pages[1]);
+        }
+
+        static string Pdf(string folder, string name, string text)
+        {
+            string path = Path.Combine(folder, name);
+            File.WriteAllBytes(path, TestSupport.OnePagePdf(text));
+            return path;
+        }
+
+        [Fact]
+        public void MergeWithWriterParams_KeepsTheInputsWhenTheOutputCannotBeCreated()
+        {
+            string folder = TestSupport.NewFolder();
+            string mail = Pdf(folder, "mail.pdf", "Mail page");
+
+            new ConvertToPDF().MergeWithWriterParams(new List<string> { mail }, Path.Combine(folder, "missing", "merged.pdf"), new CreateParams());
+
+            Assert.True(File.Exists(mail));
+        }
+
+        [Fact]
+        public void MergePDFFiles_WithoutPageDetails_MergesTheFiles()
+        {
+            string folder = TestSupport.NewFolder();
+            string merged = Path.Combine(folder, "merged.pdf");
+
+            Assert.True(new ConvertToPDF().MergePDFFiles(Pdf(folder, "first.pdf", "First page"), new[] { Pdf(folder, "second.pdf", "Second page") }, merged, new CreateParams()));
+            Assert.Contains("Second page", TestSupport.PdfText(merged));
+        }
+
+        [Fact]
+        public void MergeFiles_TakesAnyNumberOfSourcesSkipsBlanksAndReleasesTheOutputOnABadSource()
+        {
+            string folder = TestSupport.NewFolder();
+            string one = Path.Combine(folder, "one.pdf"), three = Path.Combine(folder, "three.pdf"), bad = Path.Combine(folder, "bad.pdf"), text = Path.Combine(folder, "note.txt");
+            string a = Pdf(folder, "a.pdf", "Page A"), b = Pdf(folder, "b.pdf", "Page B"), c = Pdf(folder, "c.pdf", "Page C");
+            File.WriteAllText(text, "not a pdf");
+            var converter = new ConvertToPDF();
+
+            Assert.True(converter.MergeFiles(one, new[] { a }, null));
+            Assert.True(converter.MergeFiles(three, new[] { a, "", b, c }, new PDFSettings2 { Paper_Size = "A4" }));
+            Assert.Equal(3, TestSupport.PdfText(three).Split('\f').Count(page => page.Trim().Length > 0));
+            Assert.False(converter.MergeFiles(bad, new[] { a, text }, null));
+            using (new FileStream(bad, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+        }
+
+        [Fact]
+        public void ConvertImageAndTextToPDF_ReturnFalseAndReleaseTheOutputWhenNoPageIsWritten()
+        {
+            string folder = TestSupport.NewFolder();
+            string picture = Path.Combine(folder, "pic.png"), picturePdf = Path.Combine(folder, "pic.pdf"), textPdf = Path.Combine(folder, "text.pdf");
+            File.WriteAllText(picture, "not an image");
+
+            Assert.False(new ConvertToPDF().ConvertImageToPDF(picture, picturePdf));
+            Assert.False(new ConvertToPDF().ConvertTextToPDF("", textPdf));
+            using (new FileStream(picturePdf, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            using (new FileStream(textPdf, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
         }
     }
 }

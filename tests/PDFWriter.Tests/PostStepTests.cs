@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -30,6 +31,22 @@ namespace PDFWriter.Tests
             Assert.Contains("From: ivy@example.org", headerPage);
             Assert.Contains("Subject: Header check", headerPage);
             Assert.Contains("Message-Id:", headerPage, StringComparison.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public void Merge_CutsALargerOldOutputAndReleasesItOnABadInput()
+        {
+            string folder = TestSupport.NewFolder();
+            string page = Path.Combine(folder, "page.pdf"), text = Path.Combine(folder, "note.txt"), merged = Path.Combine(folder, "merged.pdf");
+            File.WriteAllBytes(page, TestSupport.OnePagePdf("Merged page"));
+            File.WriteAllText(text, "not a pdf");
+            File.WriteAllBytes(merged, new byte[100000]);
+
+            new ConvertToPDF().Merge(new List<string> { page }, merged);
+            Assert.True(new FileInfo(merged).Length < 100000);
+
+            new ConvertToPDF().Merge(new List<string> { page, text }, merged);
+            using (new FileStream(merged, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
         }
 
         [Fact]
