@@ -507,8 +507,8 @@ namespace PDFWriter
                         f_InfoObj.SavedFilePath = filepath;
                         f_InfoObj.OriginalFilePath = s_OriginalPDFFilePath;
                         f_InfoObj.FileNameChanged = FileNameChanged;
-                        // Any null link in this ID chain throws. The empty catch below then
-                        // swallows it, leaving f_InfoObj only partly filled.
+                        // Any null link in this ID chain throws. The catch below then logs it,
+                        // leaving f_InfoObj only partly filled.
                         f_InfoObj.ReaderID = mailItem.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strReaderID;
                         // The merge name is static, so the last item processed decides the name
                         // used by every later merge.
@@ -626,8 +626,10 @@ namespace PDFWriter
                 }
                 #endregion
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                MessageClass.ObjLogger.Error("PDFManager->Add :: " + e.Message);
+                MessageClass.ObjLogger.Error("StackTrace :: " + e.StackTrace);
             }
 
             #region Merging
