@@ -29,9 +29,9 @@ namespace PDFWriter
             {
                 try
                 {
-                    // OpenOrCreate with ReadWrite sharing writes over an existing final PDF in
-                    // place rather than truncating it first.
-                    using (FileStream streamOut = new FileStream(param.strFinalPDFPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+                    // Create truncates an existing final PDF, so no bytes of a longer earlier file
+                    // remain after the new one.
+                    using (FileStream streamOut = new FileStream(param.strFinalPDFPath, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
                     using (PdfStamper stamper1 = new PdfStamper(new PdfReader(pdfnpth), streamOut))
                     {
                         #region Inner Try
@@ -246,8 +246,8 @@ namespace PDFWriter
                     }
                     try
                     {
-                        // The page style is applied again for each file, because the style
-                        // reference is cleared at the end of every iteration.
+                        // The page style is applied again for each file, because a new style is
+                        // made at the end of every iteration.
                         SetPgStyleAndPaperOrintation(p_objParams, ref objOfficeFileStyle);
                         if (!string.IsNullOrEmpty(FinalPDFPath))
                             info = new System.IO.FileInfo(FinalPDFPath);
@@ -552,7 +552,7 @@ namespace PDFWriter
                             case ".pdf":
                                 if (info.Length < lngMaxItemSize || info.Length == lngMaxItemSize)
                                 {
-                                    f_objFilesLst.Add(pdfConversionPath);
+                                    f_objFilesLst.Add(FinalPDFPath);
                                 }
                                 break;
                             // Unknown extensions produce no PDF. Their files stay in the temporary
@@ -565,14 +565,18 @@ namespace PDFWriter
                     {
                         MessageClass.ObjLogger.Error("In loop" + "\n" + ex.Message + "\n" + ex.StackTrace);
                     }
+                    // A disposed converter cannot convert again, so the next file gets a new one
+                    // and a new page style.
                     objeElement.Dispose();
-                    objOfficeFileStyle = null;
+                    objeElement = new SautinSoft.UseOffice();
+                    objeElement.Serial = "USEOFFICE_SERIAL";
+                    objOfficeFileStyle = new SautinSoft.UseOffice.CPageStyle();
                     info = null;
                 }
 
                 // The output name is a random non-negative integer placed in the temporary folder.
                 // It does not depend on the message subject.
-                Random rndGen = new Random();
+                Random rndGen = new Random(Guid.NewGuid().GetHashCode());
                 m_FinalPDFPath = p_objParams.TempStorageFolderPath + "\\" + rndGen.Next().ToString() + MessageClass.FileExtension;
                 objConvertPDF = new ConvertToPDF();
                 objConvertPDF.Merge(f_objFilesLst, m_FinalPDFPath);
@@ -619,12 +623,10 @@ namespace PDFWriter
 
                 if (arrAttchments != null)
                     arrAttchments = null;
-                // The shared file list is cleared and set to null, so it has to be created again
-                // before this method is called another time.
+                // The shared file list is cleared, so the next call starts with an empty list.
                 if (f_objFilesLst != null)
                 {
                     f_objFilesLst.Clear();
-                    f_objFilesLst = null;
                 }
                 if (objeElement != null)
                 {

@@ -26,9 +26,10 @@ namespace PDFWriter
         private string AttachUnappendableItemToPdf(string[] f_strAttachs, CreateParams p_objParam, string f_strPdfPath)
         {
             FileStream fs = null;
-            Random rand = new Random();
-            // Random names the output file, so two calls can pick the same name in the shared temp
-            // folder; FileMode.Create below would then overwrite the other PDF.
+            Random rand = new Random(Guid.NewGuid().GetHashCode());
+            // Random names the output file. It is seeded from a new GUID rather than the clock, so
+            // two calls starting at the same moment do not pick the same name in the shared temp
+            // folder, where FileMode.Create below would overwrite the other PDF.
             string f_strFinalPDFPath = p_objParam.TempStorageFolderPath + "\\" + rand.Next().ToString() + ".pdf";
             PdfStamper pdfStamper = null;
             FileInfo objFileInfo = null;
@@ -291,11 +292,11 @@ namespace PDFWriter
             try
             {
                 string source = imagepath;
-                // pageRect only limits the image size. The page itself is always A4, so with a
-                // larger configured size such as A3 the image can overflow the A4 page.
+                // pageRect is both the page and the limit for the image size, so the image fits
+                // the configured size such as A3.
                 Rectangle pageRect = PageSize.GetRectangle(GetPageSize(p_objparam));
                 // A top margin of 100 points leaves room for the caption above the image.
-                document = new iTextSharp.text.Document(PageSize.A4, 10, 10, 100, 0);
+                document = new iTextSharp.text.Document(pageRect, 10, 10, 100, 0);
                 paragraph = new Paragraph(Path.GetFileName(imagepath));
                 paragraph.Alignment = Element.ALIGN_CENTER;
 
@@ -381,14 +382,15 @@ namespace PDFWriter
                     pageRect = PageSize.GetRectangle(GetPageSize(p_objparam));
                 }
 
-                // Only the A4 page is rotated. The fitting limits still come from pageRect in its
-                // unrotated form.
+                // The page has the configured size, and for landscape pageRect is rotated, so the
+                // fitting limits below match the page.
                 if (p_objparam.pdfPageDetails.Paper_Orientation.ToString().ToLower() == "landscape")
                 {
-                    document = new iTextSharp.text.Document(PageSize.A4.Rotate(), 10, 10, 100, 0);
+                    pageRect = pageRect.Rotate();
+                    document = new iTextSharp.text.Document(pageRect, 10, 10, 100, 0);
                 }
                 else
-                    document = new iTextSharp.text.Document(PageSize.A4, 10, 10, 100, 0);
+                    document = new iTextSharp.text.Document(pageRect, 10, 10, 100, 0);
                 // An empty paragraph keeps the document non-empty before the image is added.
                 paragraph = new Paragraph("");
                 paragraph.Alignment = Element.ALIGN_CENTER;
@@ -413,8 +415,8 @@ namespace PDFWriter
                 image.Alignment = Element.ALIGN_CENTER;
                 document.Add(image);
 
-                // Cleanup runs only on success. After an exception the stream stays open, and the
-                // file at pdfpath stays locked until the handle is collected.
+                // Cleanup of the document runs only on success. After an exception the catch
+                // closes the stream, so the file at pdfpath is not left locked.
                 if (document != null)
                 {
                     document.Close();
@@ -441,6 +443,8 @@ namespace PDFWriter
                 MessageClass.ObjLogger.Error("Methods->ConvertImgToPDF :: ", excp);
                 MessageClass.ObjLogger.Error("Stack Strace :: " + excp.StackTrace);
                 boolIsConvertSuccess = false;
+                if (fileStream != null)
+                    fileStream.Close();
             }
             #endregion
 
@@ -644,8 +648,8 @@ namespace PDFWriter
 
                                     string attNativeFilePath = objMailAttach.FileName;
 
-                                    // attNativeFilePath is built but not passed on; the
-                                    // destination is named from FileName.
+                                    // The completed name (with the extension, or ".eml" for an
+                                    // embedded message) names the destination.
                                     if (attNativeFilePath.LastIndexOf('.') == -1)
                                         attNativeFilePath += objMailAttach.Extension;
                                     if (objMailAttach.IsEmbeded)
@@ -654,11 +658,11 @@ namespace PDFWriter
                                     // In this branch the counter is never incremented, so two
                                     // clashes in one message both start from the same (1) and rely
                                     // on the loop in getAttchDestPath.
-                                    string Natfilepath = getAttchDestPath(objParams, objMailAttach.FileName, false, i);
+                                    string Natfilepath = getAttchDestPath(objParams, attNativeFilePath, false, i);
 
                                     if (System.IO.File.Exists(Natfilepath))
                                     {
-                                        Natfilepath = getAttchDestPath(objParams, objMailAttach.FileName, true, i);
+                                        Natfilepath = getAttchDestPath(objParams, attNativeFilePath, true, i);
                                     }
 
                                     byte[] b = GetAttachmentBytes(objMailAttach, objParams.TempStorageFolderPath);
@@ -702,12 +706,12 @@ namespace PDFWriter
                                     if (objMailAttach.IsEmbeded)
                                         attNativeFilePath += ".eml";
 
-                                    string Natfilepath = getAttchDestPath(objParams, objMailAttach.FileName, false, i);
+                                    string Natfilepath = getAttchDestPath(objParams, attNativeFilePath, false, i);
                                     if (System.IO.File.Exists(Natfilepath))
                                     {
                                         // Pre-incrementing means the first clash in this branch
                                         // gets suffix (2).
-                                        Natfilepath = getAttchDestPath(objParams, objMailAttach.FileName, true, ++i);
+                                        Natfilepath = getAttchDestPath(objParams, attNativeFilePath, true, ++i);
                                     }
                                     System.IO.FileStream fileStream = new System.IO.FileStream(Natfilepath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
                                     if (objMailAttach.AsArray != null)
@@ -835,13 +839,13 @@ namespace PDFWriter
                     }
                 }
 
-                // The existence test runs on the bare partial name, not the full folder path with
-                // extension, so it is usually false. Suffixes also build up, for example
-                // "x(1)(2)".
+                // The existence test runs on the full path in the destination folder with the
+                // extension, and each try adds its counter to the name without a suffix.
+                string strBaseName = strAttDestPath;
                 while (p_Exist)
                 {
-                    strAttDestPath = (strAttDestPath + "(" + p_Counter.ToString() + ")");
-                    if (System.IO.File.Exists(strAttDestPath))
+                    strAttDestPath = (strBaseName + "(" + p_Counter.ToString() + ")");
+                    if (System.IO.File.Exists(objParams.DestinationFolderPath + "\\" + RemoveInvalidCharsFromFileName(strAttDestPath) + ext))
                         p_Counter++;
                     else
                         p_Exist = false;

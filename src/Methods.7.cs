@@ -105,7 +105,7 @@ namespace PDFWriter
             ArrayList arr_PDFFilesPathList = new ArrayList();
             string attFolder = string.Empty;
             bool blnIsPDFCreated = false;
-            Random rndName = new Random();
+            Random rndName = new Random(Guid.NewGuid().GetHashCode());
             ConvertToPDF objConversion = null;
             GenericMessageItem item = null;
             ArrayList arrEmbAttachments = null;
@@ -221,7 +221,7 @@ namespace PDFWriter
                                                 }
                                                 catch (Exception ex)
                                                 {
-
+                                                    MessageClass.ObjLogger.Error("Methods->appendAttachmentsToPDF :: ", ex);
                                                 }
 
                                                 finally
@@ -266,7 +266,10 @@ namespace PDFWriter
                                 if (obj_Attachment != null)
                                     obj_Attachment = null;
                             }
-                            catch (Exception Ex) { }
+                            catch (Exception Ex)
+                            {
+                                MessageClass.ObjLogger.Error("Methods->appendAttachmentsToPDF :: ", Ex);
+                            }
                         }
 
                         // The merged output goes to a new random file, and tempPDFPath is replaced

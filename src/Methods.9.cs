@@ -105,10 +105,12 @@ namespace PDFWriter
             HtmlWriter2.HtmlWriter2 htmlWriter2 = (HtmlWriter2.HtmlWriter2)((IWriterFactory)htmlWriterFactory2).CreateInstance(createParams);
             try
             {
-                r = new Random();
+                r = new Random(Guid.NewGuid().GetHashCode());
                 // A random suffix in brackets gives each conversion its own working folder. For
-                // example, "C:\Temp\job" becomes "C:\Temp\job(123456789)". The cleanup in the
-                // finally block depends on this "name(" form to find sibling folders.
+                // example, "C:\Temp\job" becomes "C:\Temp\job(123456789)". The generator is seeded
+                // from a new GUID rather than the clock, so conversions starting at the same moment
+                // get different folders. The cleanup in the finally block depends on this "name("
+                // form to find sibling folders.
                 TempStorageFolderPath_ = objParam.TempStorageFolderPath + "(" + r.Next().ToString() + ")";
                 objParam.TempStorageFolderPath = null;
                 // From here on, every helper that reads objParam.TempStorageFolderPath works
@@ -528,8 +530,8 @@ namespace PDFWriter
                                 DestFile = RemoveInvalidCharsFromFilePath(DestFile);
 
                                 // This check is case sensitive and runs outside the lock. The
-                                // check inside the lock ignores case.
-                                if (!DestFile.EndsWith(attachmentObj.Extension)) {
+                                // check inside the lock ignores case. A null Extension adds nothing.
+                                if (!DestFile.EndsWith(attachmentObj.Extension ?? string.Empty)) {
                                     DestFile = DestFile + attachmentObj.Extension;
                                 } 
 

@@ -1,8 +1,10 @@
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using TORTEZA.SysMessagingItems;
+using TORTEZA.Writer;
 using TORTEZA.Writer.SysWriterCommon;
 using Xunit;
 
@@ -29,6 +31,23 @@ namespace PDFWriter.Tests
             var embedded = TestSupport.EmbeddedFiles(Assert.Single(host.Successes).SavedFilePath);
             Assert.Equal(Notes, embedded["notes.txt"]);
             Assert.Equal(Data, embedded["data.bin"]);
+        }
+
+        /// <summary>The one-attachment pin that a worker thread would run, which no host run reaches.</summary>
+        [Fact]
+        public void Pin_OnAThread_ReplacesALongerFileAtTheFinalPath()
+        {
+            string folder = TestSupport.NewFolder();
+            string source = Path.Combine(folder, "source.pdf"), final = Path.Combine(folder, "final.pdf"), notes = Path.Combine(folder, "notes.txt");
+            System.IO.File.WriteAllBytes(source, TestSupport.OnePagePdf("Pinned page"));
+            System.IO.File.WriteAllBytes(notes, Notes);
+            System.IO.File.WriteAllText(final, new string('x', 100000));
+            var pin = typeof(Methods).GetMethod("AttachPDFOnPin", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(object) }, null);
+
+            pin.Invoke(null, new object[] { new ThreadParam { strPDFPath = source, strFinalPDFPath = final, AttachName = notes } });
+
+            Assert.EndsWith("%%EOF", System.IO.File.ReadAllText(final).TrimEnd());
+            Assert.Equal(Notes, TestSupport.EmbeddedFiles(final)["notes.txt"]);
         }
 
         [Theory]
@@ -62,6 +81,38 @@ namespace PDFWriter.Tests
 
             Assert.Equal(Notes, System.IO.File.ReadAllBytes(Path.Combine(destination, "Budget", "Budget_notes.txt")));
             Assert.Equal(Data, System.IO.File.ReadAllBytes(Path.Combine(destination, "Budget", "Budget_data.bin")));
+        }
+
+        [Fact]
+        public void OnDisk_SavesAnAttachmentWithoutAnExtensionProperty()
+        {
+            string destination = TestSupport.NewFolder();
+            var task = new TaskItem { Subject = "Plan", Attachments = new ArrayList { new Attachment { FileName = "notes.txt", AsArray = Notes } } };
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, TestSupport.ItemParams(task, destination, "Plan", new PDFSettings2 { SaveAttachAsOnDisk = true, SaveAttachNamingCon = "File Name" }));
+
+            Assert.Equal(Notes, System.IO.File.ReadAllBytes(Path.Combine(destination, "Attachments", "notes.txt")));
+        }
+
+        /// <summary>The native save named by the host's naming convention, which no host run reaches.</summary>
+        [Fact]
+        public void OnDisk_ConventionNamesNumberEachClashAndCompleteANameWithoutExtension()
+        {
+            string destination = TestSupport.NewFolder();
+            var entry = TestSupport.MailParams(TestSupport.WriteEml(TestSupport.NewFolder(), "Same names", "dave@example.org", "Three notes.",
+                ("notes.txt", Encoding.UTF8.GetBytes("one")), ("notes.txt", Encoding.UTF8.GetBytes("two")), ("notes.txt", Encoding.UTF8.GetBytes("three"))), destination, "Same names");
+            entry.AttachmentConventionObject = new AttachmentConvention { AttachmentNamingConventionProperties = new ArrayList { new NamingConvention { PropName = "Attachments", PType = "Property" } } };
+            var save = typeof(Methods).GetMethod("saveAttachInNativeFormat", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(CreateParams), typeof(string), typeof(string) }, null);
+
+            save.Invoke(new Methods(), new object[] { entry, ((Mail)entry.objGenericMsgItem).m_strEMLFilePath, null });
+            entry.objGenericMsgItem = new Mail { Attachments = new ArrayList { new Attachment { FileName = "readme", Extension = ".md", AsArray = Notes } } };
+            save.Invoke(new Methods(), new object[] { entry, null, null });
+
+            Assert.Equal("one", System.IO.File.ReadAllText(Path.Combine(destination, "notes.txt")));
+            Assert.Equal("two", System.IO.File.ReadAllText(Path.Combine(destination, "notes(1).txt")));
+            Assert.Equal("three", System.IO.File.ReadAllText(Path.Combine(destination, "notes(2).txt")));
+            Assert.Equal(Notes, System.IO.File.ReadAllBytes(Path.Combine(destination, "readme.md")));
         }
 
         [Fact]
