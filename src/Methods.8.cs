@@ -93,7 +93,7 @@ namespace PDFWriter
 
                     // Splitting on backslash drops empty entries, so a UNC prefix such as
                     // "\\server\share" loses its leading slashes here. The rebuild below puts back
-                    // only one slash and then trims it.
+                    // only one slash, trims it, and then puts the two slashes of a UNC path back.
                     string[] NameParts = NewDestinationFilePath.Split(words, StringSplitOptions.RemoveEmptyEntries);
                     string FilePath = "";
 
@@ -119,6 +119,8 @@ namespace PDFWriter
                     // For "C:\Out\a.pdf" the path is built as "\C:\Out\a.pdf" and ends as
                     // "C:\Out\a.pdf".
                     FilePath = FilePath.TrimStart('\\');
+                    if (NewDestinationFilePath.StartsWith(@"\\"))
+                        FilePath = @"\\" + FilePath;
 
                     NewDestinationFilePath = FilePath;
                     SavedFilePath = FilePath;
@@ -135,8 +137,7 @@ namespace PDFWriter
                 objDocument.Open();    // To Open Pdf
                 // The loop runs only while p_diskFullInfo is true. When it is false the document
                 // is opened and closed with no content added. Every path through the loop ends in
-                // a break except a general failure that is not "Font size too small", which
-                // retries the whole Add.
+                // a break, so the table is added at most once.
                 while (p_diskFullInfo)
                 {
                     try
@@ -183,23 +184,23 @@ namespace PDFWriter
                         }
                         blnFileCreated = false;
                         MessageClass.ObjLogger.Error("Methods->CreatePdfFile :: while adding attachment Message :: " + ex.Message);
-                        // After a "Font size too small" error the partly written file is closed
-                        // and deleted, and the loop exits. Any errors during cleanup are ignored
-                        // on purpose.
-                        if (ex.Message.Contains("Font size too small"))
+                        // After any failure, such as "Font size too small", the partly written
+                        // file is closed and deleted, and the loop exits. The document and writer
+                        // are let go unclosed, since closing them on the closed stream throws. Any
+                        // errors during cleanup are ignored on purpose.
+                        try
                         {
-                            try
-                            {
-                                objFileStream.Close();
-                                if (File.Exists(SavedFilePath))
-                                    File.Delete(SavedFilePath);
-                            } 
-                            catch (Exception)
-                            { 
-                            }
-
-                            break;
+                            objFileStream.Close();
+                            objDocument = null;
+                            MyPdffiletoRead = null;
+                            if (File.Exists(SavedFilePath))
+                                File.Delete(SavedFilePath);
+                        } 
+                        catch (Exception)
+                        { 
                         }
+
+                        break;
                     }
                 }
             }
@@ -314,6 +315,10 @@ namespace PDFWriter
                         FilePath1 = FilePath1 + "\\" + NameParts[i];
                     }
                 }
+                // Splitting dropped the leading slashes of a UNC path such as "\\server\share";
+                // they are put back so the existence check looks at the share.
+                if (FilePath.StartsWith(@"\\"))
+                    FilePath1 = @"\\" + FilePath1;
 
                 string FileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(FilePath1);
                 string ExistingFileExtension = System.IO.Path.GetExtension(FilePath1);
@@ -335,11 +340,11 @@ namespace PDFWriter
 
                 string TotalPath = null;
                 // In native-format mode Temp has " EMAIL" added, so FilePath1 does not contain it,
-                // and a sibling path such as "dir\a EMAIL.msg" is tested. Otherwise FilePath1
-                // itself is tested.
+                // and a sibling path in FilePath1's folder such as "dir\a EMAIL.msg" is tested.
+                // Otherwise FilePath1 itself is tested.
                 if (!FilePath1.Contains(Temp + ExistingFileExtension))
                 {
-                    TotalPath = FilePath1.TrimEnd('\\') + "\\" + Temp + ExistingFileExtension;
+                    TotalPath = FilePath1.Substring(0, FilePath1.LastIndexOf('\\')) + "\\" + Temp + ExistingFileExtension;
                 } 
                 else
                     TotalPath = FilePath1;
@@ -691,6 +696,10 @@ namespace PDFWriter
 
                         objPdfPTable.AddCell(objPdfPCell1);
                     }
+                    // Any other failure after the label cell still adds its value cell, so the
+                    // later rows keep their two columns.
+                    else if (objPdfPCell1 != null)
+                        objPdfPTable.AddCell(objPdfPCell1);
                 }
                 catch { }
 
@@ -784,10 +793,9 @@ namespace PDFWriter
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal byte[] GetAttachmentBytes(Attachment objAttachment, string TempStorageFolderPath)
         {
-            // This 255-byte zeroed array is returned as is when an embedded message is missing,
-            // not a Mail, or fails to convert. Callers test only for null, so the placeholder gets
-            // attached.
-            byte[] bAttachmentByteArray = new byte[255];
+            // Null is returned when an embedded message is missing, not a Mail, or fails to
+            // convert, or when reading fails. Callers test for null, so no placeholder is attached.
+            byte[] bAttachmentByteArray = null;
             object objAttachedObject = null;
             Mail objAttachedMail = null;
             TORTEZA.MessagingHelper.MailManipulator msgManipulator = null;
@@ -876,7 +884,7 @@ namespace PDFWriter
                         if (objAttachment != null && !string.IsNullOrEmpty(objAttachment.FileName))
                         {
                             // Each name gets ", " in front of it. The leading comma is removed
-                            // after the loop by trimming spaces and then commas, so "a, b"
+                            // after the loop by trimming commas and then spaces, so "a, b"
                             // results.
                             AttachmentNames = AttachmentNames + ", " + objAttachment.FileName;
                         }
@@ -885,7 +893,7 @@ namespace PDFWriter
                 if (!string.IsNullOrEmpty(AttachmentNames))
                 {
                     AttachmentNames = AttachmentNames.Trim();
-                    AttachmentNames = AttachmentNames.Trim(',');
+                    AttachmentNames = AttachmentNames.Trim(',').Trim();
                 }
             }
             catch (Exception ex)

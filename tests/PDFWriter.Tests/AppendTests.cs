@@ -52,6 +52,70 @@ namespace PDFWriter.Tests
         }
     
         [Fact]
+        public void Append_AddsEveryOneOfThreeAttachmentsWithTheSameName()
+        {
+            string destination = TestSupport.NewFolder();
+            var task = new TORTEZA.SysMessagingItems.TaskItem { Subject = "Notes", HTMLBody = "<p>Task body.</p>", Attachments = new System.Collections.ArrayList() };
+            foreach (string text in new[] { "First note text", "Second note text", "Third note text" })
+                task.Attachments.Add(new TORTEZA.SysMessagingItems.Attachment { FileName = "notes.txt", Extension = ".txt", AsArray = Encoding.UTF8.GetBytes(text) });
+            var host = new TestHost(destination);
+
+            host.Writer.AddItem(null, TestSupport.ItemParams(task, destination, "Notes", new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Portrait", SaveAttachAsAppend = true }));
+
+            string pdfText = TestSupport.PdfText(Assert.Single(host.Successes).SavedFilePath);
+            foreach (string text in new[] { "First note text", "Second note text", "Third note text" })
+                Assert.Contains(text, pdfText);
+        }
+
+        [Fact]
+        public void Append_PutsAnImageOnAPageOfTheConfiguredSize()
+        {
+            string destination = TestSupport.NewFolder();
+            var settings = new PDFSettings2 { Paper_Size = "A3", Paper_Orientation = "Portrait", SaveAttachAsAppend = true };
+            var task = new TORTEZA.SysMessagingItems.TaskItem { Subject = "Picture", HTMLBody = "<p>Task body.</p>", Attachments = new System.Collections.ArrayList
+                { new TORTEZA.SysMessagingItems.Attachment { FileName = "pic.png", Extension = ".png", AsArray = Png } } };
+            var host = new TestHost(destination);
+            string png = Path.Combine(TestSupport.NewFolder(), "pic.png"), pdf = Path.ChangeExtension(png, ".pdf");
+            File.WriteAllBytes(png, Png);
+
+            host.Writer.AddItem(null, TestSupport.ItemParams(task, destination, "Picture", settings));
+            new Methods().ConvertImgToPDF(png, pdf, TestSupport.ItemParams(task, destination, "Picture", settings));
+
+            Assert.Contains("842 x 1191", TestSupport.Run("pdfinfo", "-f 2 -l 2 \"" + Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/') + "\"").Split('\n').First(l => l.StartsWith("Page    2 size:")));
+            Assert.Contains("842 x 1191", TestSupport.Run("pdfinfo", "\"" + pdf + "\"").Split('\n').First(l => l.StartsWith("Page size:")));
+        }
+
+        [Fact]
+        public void Append_AnImageThatFailsToLoadLeavesItsPdfUnlocked()
+        {
+            string folder = TestSupport.NewFolder();
+            string png = Path.Combine(folder, "broken.png"), pdf = Path.Combine(folder, "broken.pdf");
+            File.WriteAllBytes(png, Encoding.UTF8.GetBytes("not an image"));
+
+            Assert.False(new Methods().ConvertImgToPDF_new(png, pdf, TestSupport.ItemParams(new TORTEZA.SysMessagingItems.TaskItem(), folder, "broken")));
+
+            using (File.Open(pdf, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+        }
+
+        /// <summary>The EML append that no host run reaches, called twice on one Methods as two mails would.</summary>
+        [Fact]
+        public void Append_FromEml_MergesASecondMailToo()
+        {
+            var methods = new Methods();
+            var append = typeof(Methods).GetMethod("AppendAttach", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            foreach (string subject in new[] { "First", "Second" })
+            {
+                string folder = TestSupport.NewFolder(), pdf = Path.Combine(folder, subject + ".pdf");
+                File.WriteAllBytes(pdf, TestSupport.OnePagePdf(subject + " body"));
+                var entry = TestSupport.MailParams(TestSupport.WriteEml(folder, subject, "gina@example.org", "Body.", ("data.bin", new byte[] { 1, 2, 3 })), folder, subject);
+
+                string merged = (string)append.Invoke(methods, new object[] { false, pdf, entry });
+
+                Assert.Contains(subject + " body", TestSupport.PdfText(Assert.IsType<string>(merged)));
+            }
+        }
+
+        [Fact]
         public void Append_AddsTheAttachmentPagesAfterAnItem()
         {
             string destination = TestSupport.NewFolder();

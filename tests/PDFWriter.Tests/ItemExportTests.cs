@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.Writer.SysWriterCommon;
 using Xunit;
@@ -85,6 +89,64 @@ namespace PDFWriter.Tests
             Assert.StartsWith(shortFolder, saved);
             Assert.True(File.Exists(saved));
             ExportFileInfoAssert(Assert.Single(host.Renames), saved);
+        }
+
+        [Fact]
+        public void NetworkShare_KeepsAnEarlierPdfOfTheSameName()
+        {
+            string destination = TestSupport.NewFolder();
+            string share = @"\\" + destination.TrimStart('/').Replace('/', '\\');
+            var host = new TestHost(share);
+
+            host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "First" }, share, "task"));
+            host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "Second" }, share, "task"));
+
+            Assert.Equal(2, Directory.GetFiles(destination, "*.pdf").Length);
+        }
+
+        static PdfPTable Table(Font labelFont)
+        {
+            var table = new PdfPTable(2);
+            table.AddCell(new PdfPCell(new Phrase("Subject", labelFont)));
+            table.AddCell(new PdfPCell(new Phrase("Plan")));
+            return table;
+        }
+
+        /// <summary>The property-table PDF, which no host run reaches: every item is rendered from HTML.</summary>
+        [Fact]
+        public void PageTable_IsWrittenToANetworkShare()
+        {
+            string destination = TestSupport.NewFolder();
+            string share = @"\\" + destination.TrimStart('/').Replace('/', '\\');
+
+            Assert.True(new Methods().CreatePdfFile(share + @"\table.pdf", Table(new Font()), null, TestSupport.NewFolder(), out _, true));
+
+            Assert.Contains("Plan", TestSupport.PdfText(Path.Combine(destination, "table.pdf")));
+        }
+
+        [Fact]
+        public async Task PageTable_ATableThatFailsIsTriedOnceAndLeavesNoFile()
+        {
+            string folder = TestSupport.NewFolder();
+            var methods = new Methods();
+            var failing = Task.Run(() => methods.CreatePdfFile(folder + @"\none.pdf", null, null, folder, out _, true));
+
+            Assert.Same(failing, await Task.WhenAny(failing, Task.Delay(TimeSpan.FromSeconds(60))));
+            Assert.False(await failing);
+            Assert.False(methods.CreatePdfFile(folder + @"\tiny.pdf", Table(new Font(Font.HELVETICA, 0)), null, folder, out _, true));
+            Assert.Empty(Directory.GetFiles(folder, "*.pdf"));
+        }
+
+        [Fact]
+        public void PageTable_ABodyThatFailsToParseKeepsTheRowsInPairs()
+        {
+            var table = new PdfPTable(2);
+            var methods = new Methods();
+
+            methods.AppendHtmlValue(ref table, "Body", "<table><td>Cell</td></table>");
+            methods.AppendPropertyNameAndValue(ref table, "Subject", "Plan");
+
+            Assert.Equal(2, table.Size);
         }
 
         static void ExportFileInfoAssert(TORTEZA.Writer.ExportFileInfo rename, string saved)
