@@ -114,7 +114,8 @@ namespace PDFWriter
             StringBuilder fileNameString = new StringBuilder();
             List<string> FileName = new List<string>();
 
-            Mail objGenericMsg = (Mail)objWriterParam.objGenericMsgItem;
+            // The item may be a task, appointment or other item whose attached mail is rendered.
+            Mail objGenericMsg = objWriterParam.objGenericMsgItem as Mail;
             try
             {
                 #region Convert MSG using EML
@@ -166,7 +167,7 @@ namespace PDFWriter
                     stbHeaderContent.Append("<br>");
                     string cc = null;
                     cc = oMessage.Cc.ToString();
-                    if (cc.Contains("CN=") && objGenericMsg.CC != null)
+                    if (cc.Contains("CN=") && objGenericMsg?.CC != null)
                     {
                         cc = null;
                         cc = objGenericMsg.CC;
@@ -178,7 +179,7 @@ namespace PDFWriter
                     stbHeaderContent.Append("</tr>");
                     stbHeaderContent.Append("<br>");
 
-                    if (objGenericMsg.BCC != null)
+                    if (objGenericMsg?.BCC != null)
                     {
                         string bcc = objGenericMsg.BCC;
                         bcc = bcc.Replace(';', ',');

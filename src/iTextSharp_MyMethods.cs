@@ -65,7 +65,7 @@ namespace PDFWriter
 
                 mailmsg = new MailBee.Mime.MailMessage();
                 mailmsg.LoadMessage(emlFile);
-                string strBody = mailmsg.BodyHtmlText ?? string.Empty;
+                string strBody = mailmsg.BodyHtmlText;
 
                 if (string.IsNullOrEmpty(strBody) && !string.IsNullOrEmpty(mailmsg.BodyPlainText))
                     strBody = "<html>" + mailmsg.BodyPlainText.Replace("\n", "<br>") + "</html>";

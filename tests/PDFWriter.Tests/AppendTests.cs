@@ -153,14 +153,19 @@ namespace PDFWriter.Tests
         {
             string destination = TestSupport.NewFolder();
             var attachment = new TORTEZA.SysMessagingItems.Attachment { FileName = "notes.txt", Extension = ".txt", AsArray = Encoding.UTF8.GetBytes("Task attachment text") };
-            var task = new TORTEZA.SysMessagingItems.TaskItem { Subject = "Review", HTMLBody = "<p>Task body.</p>", Attachments = new System.Collections.ArrayList { attachment } };
+            byte[] mail = File.ReadAllBytes(TestSupport.WriteEml(TestSupport.NewFolder(), "Inner mail", "frank@example.org", "Inner mail body."));
+            var mailFile = new TORTEZA.SysMessagingItems.Attachment { FileName = "inner.eml", Extension = ".eml", AsArray = mail };
+            var task = new TORTEZA.SysMessagingItems.TaskItem { Subject = "Review", HTMLBody = "<p>Task body.</p>", Attachments = new System.Collections.ArrayList { attachment, mailFile } };
             var host = new TestHost(destination);
 
             host.Writer.AddItem(null, TestSupport.ItemParams(task, destination, "Review", new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Portrait", SaveAttachAsAppend = true }));
 
-            string[] pages = TestSupport.PdfText(Assert.Single(host.Successes).SavedFilePath).Split('\f');
+            string pdf = Assert.Single(host.Successes).SavedFilePath;
+            string[] pages = TestSupport.PdfText(pdf).Split('\f');
             Assert.Contains("Task body.", pages[0]);
             Assert.Contains("Task attachment text", pages[1]);
+            Assert.Contains(pages.Skip(1), page => page.Contains("Inner mail body."));
+            Assert.Empty(TestSupport.EmbeddedFiles(pdf));
         }
 
         static string Pdf(string folder, string name, string text)

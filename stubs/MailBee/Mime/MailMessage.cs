@@ -34,8 +34,9 @@ namespace MailBee.Mime
         public bool LoadMessage(string filename)
         {
             m_message = MimeMessage.Load(filename);
-            BodyHtmlText = m_message.HtmlBody;
-            BodyPlainText = m_message.TextBody;
+            // A missing body is an empty string, as the writer compares the bodies with "".
+            BodyHtmlText = m_message.HtmlBody ?? string.Empty;
+            BodyPlainText = m_message.TextBody ?? string.Empty;
             From = EmailAddressCollection.Join(m_message.From);
             To = new EmailAddressCollection(m_message.To);
             Cc = new EmailAddressCollection(m_message.Cc);
