@@ -275,8 +275,13 @@ namespace PDFWriter
 
                     if (objParam.watermarkDetails != null)
                     {
-              
-
+                        // The watermarked PDF is written to a free name at the destination
+                        // instead of the plain copy.
+                        objParam.watermarkDetails.sourcePath = generatedPath;
+                        objParam.watermarkDetails.destinationPath = GetNewFilePathIfFileAlreadyExists(savedFilePath_, false);
+                        isPDF = AddWatermark(objParam.watermarkDetails);
+                        if (isPDF)
+                            SavedFilePath = objParam.watermarkDetails.destinationPath;
                     }
                     else
                     {
@@ -287,6 +292,8 @@ namespace PDFWriter
 
                         // This is not a retry loop. Every path through the body ends with break,
                         // so the copy is tried at most once, and only when p_diskFullInfo is true.
+                        // Otherwise nothing is copied and the result is false.
+                        isPDF = false;
                         while (p_diskFullInfo)
                         {
                             try

@@ -155,9 +155,10 @@ namespace PDFWriter.Tests
             host.Writer.DiskFullContinue = false;
 
             Assert.False(host.Writer.AddItem(null, TestSupport.MailParams(eml, destination, "Stopped")));
+            Assert.False(host.Writer.AddItem(null, TestSupport.ItemParams(new TaskItem { Subject = "Stopped task" }, destination, "Stopped task")));
 
             Assert.Empty(host.Successes);
-            Assert.Single(host.Failures);
+            Assert.Equal(2, host.Failures.Count);
             Assert.Empty(Directory.GetFiles(destination, "*.pdf", SearchOption.AllDirectories));
             // The same for the mail-file conversion, which no host call reaches.
             CreateParams entry = TestSupport.MailParams(eml, destination, "Stopped", new PDFSettings2 { Paper_Size = "A4", Paper_Orientation = "Portrait", MIMEView = true });
@@ -166,21 +167,28 @@ namespace PDFWriter.Tests
         }
 
         [Fact]
-        public void Watermark_IsDrawnOnTheMailPdf()
+        public void Watermark_IsDrawnOnTheMailAndItemPdf()
         {
             string destination = TestSupport.NewFolder();
             string image = Path.Combine(TestSupport.NewFolder(), "mark.png");
             File.WriteAllBytes(image, AppendTests.Png);
             CreateParams entry = TestSupport.MailParams(TestSupport.WriteEml(TestSupport.NewFolder(), "Marked", "pat@example.org", "Marked body."), destination, "Marked");
+            CreateParams task = TestSupport.ItemParams(new TaskItem { Subject = "Marked task", HTMLBody = "<p>Marked task body.</p>" }, destination, "Marked task");
             entry.watermarkDetails = new WatermarkDetails { ImagePath = image, imageOpacity = 0.5f, position = Position.MiddleCenter };
+            task.watermarkDetails = new WatermarkDetails { ImagePath = image, imageOpacity = 0.5f, position = Position.MiddleCenter };
             var host = new TestHost(destination);
 
             host.Writer.AddItem(null, entry);
+            host.Writer.AddItem(null, task);
 
-            string pdf = Assert.Single(host.Successes).SavedFilePath.Replace('\\', '/');
-            Assert.Equal(Path.Combine(destination, "Marked.pdf"), pdf);
-            Assert.Contains("Marked body.", TestSupport.PdfText(pdf));
-            Assert.Contains("image", TestSupport.Run("pdfimages", "-list \"" + pdf + "\""));
+            Assert.Equal(2, host.Successes.Count);
+            foreach (var (info, name, body) in new[] { (host.Successes[0], "Marked.pdf", "Marked body."), (host.Successes[1], "Marked task.pdf", "Marked task body.") })
+            {
+                string pdf = info.SavedFilePath.Replace('\\', '/');
+                Assert.Equal(Path.Combine(destination, name), pdf);
+                Assert.Contains(body, TestSupport.PdfText(pdf));
+                Assert.Contains("image", TestSupport.Run("pdfimages", "-list \"" + pdf + "\""));
+            }
         }
 
         [Fact]
