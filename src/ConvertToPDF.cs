@@ -950,9 +950,10 @@ namespace PDFWriter
             {
                 MessageClass.ObjLogger.Error(ex.Message);
                 MessageClass.ObjLogger.Error(ex.StackTrace);
-                // A failed merge still releases the open input and the output file.
+                // A failed merge still releases the open input, and the unfinished output file is
+                // removed, so callers do not take it for a merged file.
                 if (reader != null) reader.Close();
-                if (stream != null) stream.Close();
+                if (stream != null) { stream.Close(); File.Delete(OutFile); }
             }
 
         }

@@ -58,7 +58,7 @@ namespace PDFWriter.Tests
         }
 
         [Fact]
-        public void Merge_CutsALargerOldOutputAndReleasesItOnABadInput()
+        public void Merge_CutsALargerOldOutputAndRemovesItOnABadInput()
         {
             string folder = TestSupport.NewFolder();
             string page = Path.Combine(folder, "page.pdf"), text = Path.Combine(folder, "note.txt"), merged = Path.Combine(folder, "merged.pdf");
@@ -70,7 +70,7 @@ namespace PDFWriter.Tests
             Assert.True(new FileInfo(merged).Length < 100000);
 
             new ConvertToPDF().Merge(new List<string> { page, text }, merged);
-            using (new FileStream(merged, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            Assert.False(File.Exists(merged));
         }
 
         [Fact]
