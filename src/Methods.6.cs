@@ -473,14 +473,15 @@ namespace PDFWriter
                 objLstPDFPath.Add(tempPDFPath);
                 objLstPDFPath.Add(strPDFPathWOForwardEmailContent);
                 objCnvrtPDF.Merge(objLstPDFPath, pdfMIMEFilePath);
-                // bakFilePath is set only after Merge returns, so a failed merge returns null
-                // instead of a path to a partial file.
-                bakFilePath = pdfMIMEFilePath;
+                // bakFilePath is set only when Merge wrote the merged file, so a failed merge
+                // returns null instead of a path to a missing file, and keeps the inputs.
+                if (File.Exists(pdfMIMEFilePath))
+                    bakFilePath = pdfMIMEFilePath;
                 try
                 {
                     // Deleting the inputs also removes tempPDFPath, so the caller must use the
                     // returned path from here on. A failed delete is ignored.
-                    for (int k = 0; k < objLstPDFPath.Count; k++)
+                    for (int k = 0; bakFilePath != null && k < objLstPDFPath.Count; k++)
                     {
                         try
                         {
