@@ -265,9 +265,9 @@ namespace PDFWriter
                     catch (Exception)
                     {
                         // If the destination folder cannot be checked or created with anything
-                        // other than an IOException, the file goes to the issue folder instead,
-                        // keeping its file name.
-                        DestinationDirectory_ = MessageClass.IssueFilePath;
+                        // other than an IOException, the file goes to the folder of the last
+                        // long-path issue file instead, keeping its file name.
+                        DestinationDirectory_ = MessageClass.IssueFilePath.Substring(0, MessageClass.IssueFilePath.LastIndexOf("\\"));
                         Directory.CreateDirectory(DestinationDirectory_);
                         DestinationDirectory_ = DestinationDirectory_ + "\\" + Path.GetFileName(savedFilePath_);
                         savedFilePath_ = DestinationDirectory_;
